@@ -1,0 +1,762 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Threading;
+using System.Diagnostics;
+using System.Threading;
+using System.Runtime.InteropServices;
+using Microsoft.Win32;
+using System.Windows.Interop;
+using System.Runtime.CompilerServices;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.InteropServices.ComTypes;
+using MessageBox = System.Windows.MessageBox;
+using System.Net.NetworkInformation;
+using System.Security.Cryptography;
+
+namespace SoftphoneGUI2
+{
+    /// <summary>
+    /// MainWindow.xaml の相互作用ロジック
+    /// </summary>
+    public partial class MainWindow : Window
+    {
+    /********************************************************
+     * 定数一覧
+     *******************************************************/
+        // 関数設定用メッセージ
+        public enum MESSAGE_EVT : int
+        {
+            /// <summary>
+            /// Values are implicit and count from 0, so CLOSE_EVT is 0 and NAVI_R is 7. Inserting
+            /// an entry shifts every later value, even across the blank lines.
+            /// </summary>
+            CLOSE_EVT,
+            RECONNECT_EVT,
+
+            DIAL_EVT,
+            RECORD_EVT,
+            AUDIO_EVT,
+            OPTION_EVT,
+
+            NAVI_L,
+            NAVI_R,
+
+        };
+
+        //ファンクションキー定義
+        private enum FKEY : int
+        {
+            ON_HOOK = 0x00000100,	/*!< オンフック */
+            OFF_HOOK = 0x00000200,	/*!< オフフック */
+            /// <summary>
+            /// Flash differs only in the lowest bit: 0x300 is the off sign and 0x301 is the on
+            /// sign.
+            /// </summary>
+            FLASH_OFF = 0x00000300,	/*!< フラッシュKEY OFFサイン */
+            FLASH_ON = 0x00000301,	/*!< フラッシュKEY ONサイン */
+
+            /* DIALKEY */
+            D_0 = 0x00000730,	/*!< 0 キー */
+            /// <summary>
+            /// The low byte of each dial code is the ASCII code of its digit. For example, D_1 is
+            /// 0x731, whose low byte 0x31 is '1', and the high part 0x700 marks the dial group.
+            /// </summary>
+            D_1 = 0x00000731,	/*!< 1 キー */
+            D_2 = 0x00000732,	/*!< 2 キー */
+            D_3 = 0x00000733,	/*!< 3 キー */
+            D_4 = 0x00000734,	/*!< 4 キー */
+            D_5 = 0x00000735,	/*!< 5 キー */
+            D_6 = 0x00000736,	/*!< 6 キー */
+            D_7 = 0x00000737,	/*!< 7 キー */
+            D_8 = 0x00000738,	/*!< 8 キー */
+            D_9 = 0x00000739,	/*!< 9 キー */
+
+            /// <summary>
+            /// The same rule holds here: 0x2A is '*' and 0x23 is '#', both under the 0x700 prefix.
+            /// </summary>
+            D_ASTERIX = 0x0000072a,	/*!< * キー */
+            D_HASH = 0x00000723,	/*!< # キー */
+
+            /* FUNCTIONKEY */
+            AUTOANS = 0x0000A00,	/*!< オートアンサー */
+            /// <summary>
+            /// Each key group has its own high byte: 0x0A for these function keys, 0x0B for
+            /// transfer through page, 0x0C for line keys, 0x0D for soft keys and 0x10 for LINE0 to
+            /// LINE4.
+            /// </summary>
+            SPEAKER = 0x0000A01,	/*!< スピーカー切替 */
+            CONFERENCE = 0x0000A02,	/*!< 会議キー */
+            DND = 0x0000A03,	/*!< 着信拒否キー */
+            AUTODIAL = 0x0000A04,	/*!< オートダイアル */
+            ICM = 0x0000A05,	/*!< 同報キー */
+            MW = 0x0000A06,	/*!< メッセージウェイティング */
+
+            TRANSFER = 0x00000B00,	/*!< 転送キー */
+            REDIAL = 0x00000B01,	/*!< リダイアル */
+
+            UP = 0x00000B03,	/*!< 上矢印 */
+            DOWN = 0x00000B04,	/*!< 下矢印 */
+            LEFT = 0x00000B05,	/*!< 左矢印 */
+            RIGHT = 0x00000B06,	/*!< 右矢印 */
+
+            HOLD = 0x00000B07,	/*!< ホールドキー */
+            PAUSE = 0x00000B08,	/*!< ポーズキー */
+            ENTER = 0x00000B09,	/*!< エンターキー */
+            CANCEL = 0x00000B0A,	/*!< 無効キー */
+
+            PAGE = 0x00000B10,	/*!< ページキー  */
+            /// <summary>
+            /// This code does not share any of the group prefixes used by the other keys.
+            /// </summary>
+            RECORD = 0x00010000,	/*!< レコードキー */
+            /* LINEKEY */
+            LINEKEY_MIN = 0x00000C00,
+            /// <summary>
+            /// The range is inclusive, so it covers 0x2F + 1 = 48 codes. This matches the 48-entry
+            /// FlexibleObj and DssRequestChkFlg arrays.
+            /// </summary>
+            LINEKEY_MAX = 0x00000C2F,
+
+            SOFTKEY_0 = 0x00000D00,	/*!< ソフトキー0 */
+            SOFTKEY_1 = 0x00000D01,	/*!< ソフトキー1 */
+            SOFTKEY_2 = 0x00000D02,	/*!< ソフトキー2 */
+            SOFTKEY_3 = 0x00000D03,	/*!< ソフトキー3 */
+
+            MW_ALT = 0x00000E00, 	/*!< メッセージwaitingロングプレス */
+
+            LINE0 = 0x00001000,	/*!< LINE0 */
+            LINE1 = 0x00001001,	/*!< LINE1 */
+            LINE2 = 0x00001002,	/*!< LINE2 */
+            LINE3 = 0x00001003,	/*!< LINE3 */
+            LINE4 = 0x00001004,	/*!< LINE4 */
+
+            SPPHONE_TIMEOUT = 0x00001100
+        };
+        /// <summary>
+        /// Values run from 0 without gaps, from DIAL0 = 0 to LAYOUT = 48, so digit d maps to row d.
+        /// Inserting a row renumbers every row after it.
+        /// </summary>
+        public enum MGCPKEYCLICKTABLE_ROW
+        {
+            DIAL0 = 0,
+            DIAL1,
+            DIAL2,
+            DIAL3,
+            DIAL4,
+            DIAL5,
+            DIAL6,
+            DIAL7,
+            DIAL8,
+            DIAL9,
+
+            DIALAST,
+            DIALHASH,
+
+            HOLD,
+            TRANSFER,
+            REDIAL,
+            MESSAGE,
+            AUTODIAL,
+            AUTOANS,
+            PAUSE,
+            FWDDND,
+            CONF,
+            ENTER,
+            CANCEL,
+            SPPHONE,
+            FLASHRECALL,
+            INTERCOM,
+            FLEXIBLECO,
+            NAVIGATION,
+            OPTIONS,
+            DIALPASTE,
+            RECORD,
+            SOFT0,
+            SOFT1,
+            SOFT2,
+            SOFT3,
+            MW_ALT,
+            LINE0,
+            LINE1,
+            LINE2,
+            LINE3,
+            LINE4,
+            UP,
+            DOWN,
+            LEFT,
+            RIGHT,
+            DSS,
+            CLOSE,
+            MINIMIZE,
+            LAYOUT,
+
+            /// <summary>
+            /// -1 lies outside the 0 to 48 range, so it can never match a real row.
+            /// </summary>
+            NONE = -1,
+        };
+        //Windowメッセージ定義
+        private struct Message
+        {
+            public int HWnd;
+            public int Msg;
+            public int WParam;
+            public int LParam;
+            public int Time;
+            public POINTAPI Pt;
+        };
+        //座標定義
+        private struct POINTAPI
+        {
+            public int x;
+            public int y;
+        };
+        //lineキー機能処理区分
+        private enum PROC_NOTIFY : uint
+        {
+            /// <summary>
+            /// Each member is one bit, and the members are meant to be combined. The enum is uint
+            /// because RSV32 (0x80000000) does not fit in int. Bits are counted from 1, so RSVn is
+            /// 1 &lt;&lt; (n - 1); for example, RSV9 is 0x100.
+            /// </summary>
+            KEY_BLOCK = 0x00000001,	//キー受付拒否指示 
+            RSV2 = 0x00000002,	//予約bit2 
+            RSV3 = 0x00000004,	//予約bit3 
+            RSV4 = 0x00000008,	//予約bit4 
+            RSV5 = 0x00000010,	//予約bit5 
+            RSV6 = 0x00000020,	//予約bit6 
+            RSV7 = 0x00000040,	//予約bit7 
+            RSV8 = 0x00000080,	//予約bit8 
+            RSV9 = 0x00000100,	//予約bit9 
+            RSV10 = 0x00000200,	//予約bit10 
+            RSV11 = 0x00000400,	//予約bit11 
+            RSV12 = 0x00000800,	//予約bit12 
+            RSV13 = 0x00001000,	//予約bit13 
+            RSV14 = 0x00002000,	//予約bit14 
+            RSV15 = 0x00004000,	//予約bit15 
+            RSV16 = 0x00008000,	//予約bit16 
+            RSV17 = 0x00010000,	//予約bit17 
+            RSV18 = 0x00020000,	//予約bit18 
+            RSV19 = 0x00040000,	//予約bit19 
+            RSV20 = 0x00080000,	//予約bit20 
+            RSV21 = 0x00100000,	//予約bit21 
+            RSV22 = 0x00200000,	//予約bit22 
+            RSV23 = 0x00400000,	//予約bit23 
+            RSV24 = 0x00800000,	//予約bit24 
+            RSV25 = 0x01000000,	//予約bit25 
+            RSV26 = 0x02000000,	//予約bit26 
+            RSV27 = 0x04000000,	//予約bit27 
+            RSV28 = 0x08000000,	//予約bit28 
+            RSV29 = 0x10000000,	//予約bit29 
+            RSV30 = 0x20000000,	//予約bit30 
+            RSV31 = 0x40000000,	//予約bit31 
+            RSV32 = 0x80000000,	//予約bit32 
+        };
+
+        //ナビゲートイベント処理
+        public enum NAVI_OPEM_EVENT
+        {
+            PROCCOM_NAVI_PER = 0,	//メニューキー
+            PROCCOM_NAVI_SYS = 1,	//GROUPキー
+            PROCCOM_NAVI_EXT = 2,	//EXTEN登録キー
+            PROCCOM_NAVI_IN = 3,	//INMORYメニュー
+            PROCCOM_NAVI_OUT = 4,	//OUTMORYメニュー
+            PROCCOM_NAVI_IN_MENU = 5	//着信履歴メニュー
+        };
+
+        //Enderボタン処理状態
+        private enum Expender_State
+        {
+            NONE = 0,
+            DIC1 = 1,   //個人電話帳
+            DIC2 = 2,   //全体電話帳
+            DIC3 = 3,   //共有電話帳
+            LOGIN = 4,  //ログイン
+            LOGOUT = 5, //ログアウト
+            FEATURE = 6,//機能
+        }
+
+        private enum Navi_State
+        {
+            NONE = 0,
+            MENU = 1,
+            NAME = 2,
+            SELECT = 3,
+            VIEW_STORE = 4
+        }
+
+        public enum NAVI_NEXT_PREV_EVENT
+        {
+            PROCCOM_NAVI_NEXT_IN = 0,   //方向指示NEXTボタンIN
+            PROCCOM_NAVI_PREV_IN = 1,   //方向指示PREVボタンIN
+            PROCCOM_NAVI_NEXT_OUT = 2,   //方向指示NEXTボタンOUT
+            PROCCOM_NAVI_PREV_OUT = 3,   //方向指示PREVボタンOUT
+        };
+
+        //メッセージ識別
+        private enum EV_INIT
+        {
+            WINDOW_HDL = 0
+        }
+
+        //スレッド状態
+        private enum ThreadState
+        {
+            WAIT = 0,
+            RUNNING,
+        };
+
+        //LEDパターン
+        public enum LED_STATUS
+        {
+            /// <summary>
+            /// Each orange pattern equals its green pattern plus 7. For example, GON 1 maps to RON
+            /// 8, and G30INT 2 maps to R30INT 9, so the colour can be switched by adding or
+            /// subtracting 7.
+            /// </summary>
+            OFF = 0, //消灯
+            GON = 1, //緑点灯
+            G30INT = 2, //緑30間欠1:3
+            G30SINT = 3,  //緑30短間欠3:1
+            G60INT = 4,  //緑60間欠1:3
+            G60SINT = 5,  //緑60短間欠3:1
+            G120INT = 6,  //緑120短間欠 1:1
+            G240INT = 7,  //緑240短間欠 1:1
+            RON = 8, //橙点灯
+            R30INT = 9,  //橙30間欠1:3
+            R30SINT = 10, //橙30短間欠3:1
+            R60INT = 11, //橙60間欠1:3
+            R60SINT = 12, //橙60短間欠3:1
+            R120INT = 13, //橙120短間欠 1:1
+            R240INT = 14, //橙240短間欠 1:1
+        };
+
+        //各機能キー検索行の設定（スペシャルファンクション)
+        private struct SpecialMenuInfo
+        {
+            public byte[] menu;
+            public byte[] DelMenu;
+            public byte[] SoftKey;
+            public byte[] Index;
+            public byte[] Len;
+        };
+
+        //WM_COPYDATA送受信構造定義
+        private struct COPYDATASTRUCT
+        {
+            /// <summary>
+            /// Field order and sizes follow the WM_COPYDATA layout: a pointer-sized tag, a 32-bit
+            /// byte count and a pointer to the data.
+            /// </summary>
+            public IntPtr dwData;
+            public Int32 cbData;
+            public IntPtr lpData;
+        };
+        //WM_COPYDATA送受信構造定義
+        private struct COPYDATASTRUCT2
+        {
+            public IntPtr dwData;
+            public UInt32 cbData;
+            /// <summary>
+            /// ByValTStr places the text inline in a fixed 512-character buffer. Longer strings are
+            /// cut so the terminating null still fits.
+            /// </summary>
+            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 512)]
+            public String lpData;
+        };
+
+        //Static Variables
+        private static MainWindow.ThreadState sThreadState = MainWindow.ThreadState.WAIT;
+        /// <summary>
+        /// These fields are static, so every MainWindow instance shares one copy of this state.
+        /// </summary>
+        private static CNavState mLcdNavigation = null;
+        private static char[] mLcdDigits = new char[64];
+        private static DispatcherTimer mWatchTimer = null;
+        private static int mWatchCnt = 0;
+        private static int iPreviousValue = -1;
+        private static byte[] mLcdStack = new byte[144];
+        private static int mLcdStackCnt = 0;
+        private static bool mDc = false;
+        private static bool mDialInputState = false;
+        public static string mExePass = "";
+        private static bool mConnecting = false;
+        private static bool mClose = false;
+        private static bool mDisconnected = false;
+        private static bool mLangChange = false;
+        private static int mLangPicNum = 0;
+        private static IntPtr mhandle = IntPtr.Zero;
+        private static bool mIsReadyToShutdown = false;
+        /// <summary>
+        /// There is one slot per line-key code, from LINEKEY_MIN to LINEKEY_MAX (48 codes).
+        /// </summary>
+        private static ButtonSub[] FlexibleObj = new ButtonSub[48];
+        private static bool mHook = false;
+        private static bool mDssReadyFlg = false;
+        private static bool[] DssRequestChkFlg = new bool[48];
+        private static int DssRequestNo = 0;
+        //Navigation
+        public static int NaviMode = 0;
+        /// <summary>
+        /// Five slots, one for each of ExpanderButton0 to ExpanderButton4 built in
+        /// InitializeComponent.
+        /// </summary>
+        private static System.Windows.Controls.Button[] expanderButton = new System.Windows.Controls.Button[5];
+        private static System.Windows.Controls.ToolTip[] expanderToolTip = new System.Windows.Controls.ToolTip[5];
+        private static System.Windows.Controls.TextBlock[] expanderText = new System.Windows.Controls.TextBlock[5];
+        private static System.Windows.Controls.TextBlock[] expanderTextSub = new System.Windows.Controls.TextBlock[5];
+        public static bool expenderFlg = false;
+        public static int expenderNo = 0;
+        public static int mLcdReturnCnt = 0;
+        public static int mIncomingReturnCnt = 0;
+        public static bool mLcdReturnFlg = false;
+        public static bool mLcdReturnCntStartFlg = false;
+        public static int mLcdDelDataCnt = 0;
+        public static int mExpanderInLogDataCnt = 0;
+        public static bool ExpanderNoChackFlg = false;
+        public static bool ExpanderChackSubFlg = false;
+        private static MGCPKEYCLICKTABLE_ROW[] ExpenderMsg = new MGCPKEYCLICKTABLE_ROW[]
+        {
+            MGCPKEYCLICKTABLE_ROW.SOFT3,
+            MGCPKEYCLICKTABLE_ROW.FLASHRECALL,
+            MGCPKEYCLICKTABLE_ROW.SOFT3,
+            MGCPKEYCLICKTABLE_ROW.SOFT3
+        };
+        private static string[] InLogData = new string[10];
+        private static int InLogDataCnt = 0;
+        private static bool TopFlg = false;
+        private static bool StoreFlg = false;
+        private static bool MenuFlg = false;
+        private static bool mKeyBlock = false;
+        private static bool mSendProcSem = false;
+        private static uint mProcNotify = 0u;
+        private static bool mInitReceive = false;
+        private static bool mActivate = false;
+        private static bool mDeactivate = false;
+        private static int mGUI2WindowEvent = 0;
+        private static int mKeepAliveSCount = 0;
+        private static int mKeepAliveRCount = 0;
+        private static char[] dbg_word = new char[]
+        {
+            ' ', '0', '@', 'P', '`', 'p',
+            '\u0080', '\u0090', '\u00A0', '\u00B0', '\u00C0', '\u00D0', '\u00E0', '\u00F0'
+        };
+        private static int mLogMode = 0;
+
+        // Nested Types
+        public class ListBoxStyleSelector : StyleSelector
+        {
+            public Style EvenStyle { get; set; }
+
+            public Style OddStyle { get; set; }
+
+            public override Style SelectStyle(object item, DependencyObject container)
+            {
+                ItemsControl itemsControl = ItemsControl.ItemsControlFromItemContainer(container);
+                // Indexes count from 0, so index 0 is the first visible row and gets OddStyle. If
+                // the item is not found, IndexOf returns -1, and -1 % 2 is -1 in C#, so that item
+                // falls through to EvenStyle.
+                if (itemsControl.Items.IndexOf(item) % 2 == 0)
+                {
+                    return OddStyle;
+                }
+                return EvenStyle;
+            }
+        }
+
+    /********************************************************
+     * 画面レイアウト
+     *******************************************************/
+        internal MainWindow GUIMainWindow;
+        internal Expander DicExpander;
+        internal TextBlock ExpanderText0;
+        internal TextBlock ExpanderTextSub0;
+        internal Button ExpanderButton0;
+        internal ToolTip ExpanderTip0;
+        internal TextBlock ExpanderText1;
+        internal TextBlock ExpanderTextSub1;
+        internal Button ExpanderButton1;
+        internal ToolTip ExpanderTip1;
+        internal TextBlock ExpanderText2;
+        internal TextBlock ExpanderTextSub2;
+        internal Button ExpanderButton2;
+        internal ToolTip ExpanderTip2;
+        internal TextBlock ExpanderText3;
+        internal TextBlock ExpanderTextSub3;
+        internal Button ExpanderButton3;
+        internal ToolTip ExpanderTip3;
+        internal TextBlock ExpanderText4;
+        internal TextBlock ExpanderTextSub4;
+        internal Button ExpanderButton4;
+        internal ToolTip ExpanderTip4;
+        internal Image PrevNextImg;
+        internal Image DialButtonBase;
+        internal Button HookButton;
+        internal Button Dial0Button;
+        internal Button Dial1Button;
+        internal Button Dial2Button;
+        internal Button Dial3Button;
+        internal Button Dial4Button;
+        internal Button Dial5Button;
+        internal Button Dial6Button;
+        internal Button Dial7Button;
+        internal Button Dial8Button;
+        internal Button Dial9Button;
+        internal Button AsteriskButton;
+        internal Button SharpButton;
+        internal Button RedialButton;
+        internal Button TransferButton;
+        internal Button FlashRecallButton;
+        internal Button HoldButton;
+        internal Image VolumeButtonImage;
+        internal Button VolumeDownButton;
+        internal Button VolumeUpButton;
+        internal Button ConfButton;
+        internal Image ImageConfLed;
+        internal Button FwdDndButton;
+        internal Image ImageFwdDndLed;
+        internal Button PauseButton;
+        internal Button AutoansButton;
+        internal Image ImageAutoansLed;
+        internal Button AutodialButton;
+        internal Image ImageAutoDialLed;
+        internal Button IntercomButton;
+        internal Image ImageIntercomLed;
+        internal Button MessageButton;
+        internal Image ImageMessageLed;
+        internal Button RecordButton;
+        internal Image ImageRecordLed;
+        internal Button DialPasteButton;
+        internal Button OptionButton;
+        internal Button DssButton;
+        internal Image DictionaryButtonImage;
+        internal Button Dictionary1Button;
+        internal Button Dictionary2Button;
+        internal Button Dictionary3Button;
+        internal Button IncomCallLogButton;
+        internal Button OutgoCallLogButton;
+        internal Image ExpanderButtonImage;
+        internal Button ExpanderButton;
+        internal Image LogoBackGndImage;
+        internal Button CloseButton;
+        internal Button LayoutButton;
+        internal Button MinimizeButton;
+        internal Image IndicatorStopImage;
+        internal Image IndicatorImage;
+        internal Grid DisplayGrid;
+        /// <summary>
+        /// The SoftKey fields are numbered from 1, while the handlers and the FKEY SOFTKEY codes
+        /// are numbered from 0. SoftKey1 is wired to SoftKey0_Click, and so on up to SoftKey4.
+        /// </summary>
+        internal Button SoftKey1;
+        internal Button SoftKey2;
+        internal Button SoftKey3;
+        internal Button SoftKey4;
+
+        /// <summary>
+        /// Children are added to the root Grid in creation order, and later children draw on top.
+        /// Base images are created before their buttons so the buttons stay clickable above them,
+        /// and DisplayGrid is added before the soft keys so they overlay it. Most keys listen on
+        /// PreviewMouseLeftButtonDown or Up instead of Click, so the handler runs before the Button
+        /// processes the press. The hook and volume keys subscribe to both down and up, so each
+        /// press and each release raises its own event.
+        /// </summary>
+        public void InitializeComponent()
+        {
+            GUIMainWindow = this;
+            GUIMainWindow.PreviewKeyDown += KeyDownPressEventPreview;
+            GUIMainWindow.KeyDown += KeyDownPressEvent;
+            GUIMainWindow.PreviewLostKeyboardFocus += PreviewLostKeyEvent;
+
+            Grid root = new Grid();
+
+            // 電話帳エキスパンダー
+            DicExpander = new Expander();
+            StackPanel expanderPanel = new StackPanel();
+            expanderPanel.Children.Add(CreateExpanderItem(out ExpanderText0, out ExpanderTextSub0, out ExpanderButton0, out ExpanderTip0));
+            expanderPanel.Children.Add(CreateExpanderItem(out ExpanderText1, out ExpanderTextSub1, out ExpanderButton1, out ExpanderTip1));
+            expanderPanel.Children.Add(CreateExpanderItem(out ExpanderText2, out ExpanderTextSub2, out ExpanderButton2, out ExpanderTip2));
+            expanderPanel.Children.Add(CreateExpanderItem(out ExpanderText3, out ExpanderTextSub3, out ExpanderButton3, out ExpanderTip3));
+            expanderPanel.Children.Add(CreateExpanderItem(out ExpanderText4, out ExpanderTextSub4, out ExpanderButton4, out ExpanderTip4));
+            PrevNextImg = CreateImage(expanderPanel);
+            Button prevButton = CreateButton(expanderPanel);
+            prevButton.Click += Expander_Button_Prev;
+            Button nextButton = CreateButton(expanderPanel);
+            nextButton.Click += Expander_Button_Next;
+            DicExpander.Content = expanderPanel;
+            root.Children.Add(DicExpander);
+
+            // ダイヤルキー
+            DialButtonBase = CreateImage(root);
+            HookButton = CreateButton(root);
+            HookButton.PreviewMouseLeftButtonDown += HookButtonLeftDown;
+            HookButton.PreviewMouseLeftButtonUp += HookButtonLeftUp;
+            HookButton.MouseEnter += MouseEnterHookButton;
+            Dial0Button = CreateButton(root);
+            Dial0Button.PreviewMouseLeftButtonUp += Dial0ButtonLeftUp;
+            Dial1Button = CreateButton(root);
+            Dial1Button.PreviewMouseLeftButtonUp += Dial1ButtonLeftUp;
+            Dial2Button = CreateButton(root);
+            Dial2Button.PreviewMouseLeftButtonUp += Dial2ButtonLeftUp;
+            Dial3Button = CreateButton(root);
+            Dial3Button.PreviewMouseLeftButtonUp += Dial3ButtonLeftUp;
+            Dial4Button = CreateButton(root);
+            Dial4Button.PreviewMouseLeftButtonUp += Dial4ButtonLeftUp;
+            Dial5Button = CreateButton(root);
+            Dial5Button.PreviewMouseLeftButtonUp += Dial5ButtonLeftUp;
+            Dial6Button = CreateButton(root);
+            Dial6Button.PreviewMouseLeftButtonUp += Dial6ButtonLeftUp;
+            Dial7Button = CreateButton(root);
+            Dial7Button.PreviewMouseLeftButtonUp += Dial7ButtonLeftUp;
+            Dial8Button = CreateButton(root);
+            Dial8Button.PreviewMouseLeftButtonUp += Dial8ButtonLeftUp;
+            Dial9Button = CreateButton(root);
+            Dial9Button.PreviewMouseLeftButtonUp += Dial9ButtonLeftUp;
+            AsteriskButton = CreateButton(root);
+            AsteriskButton.PreviewMouseLeftButtonUp += DialAsteriskButtonLeftUp;
+            SharpButton = CreateButton(root);
+            SharpButton.PreviewMouseLeftButtonUp += SharpButtonLeftUp;
+
+            // 機能キー
+            RedialButton = CreateButton(root);
+            RedialButton.PreviewMouseLeftButtonUp += RedialButtonLeftUp;
+            TransferButton = CreateButton(root);
+            TransferButton.PreviewMouseLeftButtonUp += TransferButtonLeftUp;
+            FlashRecallButton = CreateButton(root);
+            FlashRecallButton.PreviewMouseLeftButtonUp += FlashRecallButtonLeftUp;
+            HoldButton = CreateButton(root);
+            HoldButton.PreviewMouseLeftButtonUp += HoldButtonLeftUp;
+
+            // 音量キー
+            VolumeButtonImage = CreateImage(root);
+            VolumeDownButton = CreateButton(root);
+            VolumeDownButton.PreviewMouseLeftButtonDown += VolumeDownButtonLeftDown;
+            VolumeDownButton.PreviewMouseLeftButtonUp += VolumeDownButtonLeftUp;
+            VolumeDownButton.MouseEnter += MouseEnterVolumeDownButton;
+            VolumeUpButton = CreateButton(root);
+            VolumeUpButton.PreviewMouseLeftButtonDown += VolumeUpButtonLeftDown;
+            VolumeUpButton.PreviewMouseLeftButtonUp += VolumeUpButtonLeftUp;
+            VolumeUpButton.MouseEnter += MouseEnterVolumeUpButton;
+
+            // LED付き機能キー
+            ConfButton = CreateButton(root);
+            ConfButton.PreviewMouseLeftButtonUp += ConfButtonLeftUp;
+            ImageConfLed = CreateImage(root);
+            FwdDndButton = CreateButton(root);
+            FwdDndButton.PreviewMouseLeftButtonUp += FwdDndButtonLeftUp;
+            ImageFwdDndLed = CreateImage(root);
+            PauseButton = CreateButton(root);
+            PauseButton.PreviewMouseLeftButtonUp += PauseButtonLeftUp;
+            AutoansButton = CreateButton(root);
+            AutoansButton.PreviewMouseLeftButtonUp += AutoansButtonLeftUp;
+            ImageAutoansLed = CreateImage(root);
+            AutodialButton = CreateButton(root);
+            AutodialButton.PreviewMouseLeftButtonUp += AutodialButtonLeftUp;
+            ImageAutoDialLed = CreateImage(root);
+            IntercomButton = CreateButton(root);
+            IntercomButton.PreviewMouseLeftButtonUp += IntercomButtonLeftUp;
+            ImageIntercomLed = CreateImage(root);
+            MessageButton = CreateButton(root);
+            MessageButton.PreviewMouseLeftButtonUp += MessageButtonLeftUp;
+            ImageMessageLed = CreateImage(root);
+            RecordButton = CreateButton(root);
+            RecordButton.PreviewMouseLeftButtonDown += RecordButtonLeftUp;
+            ImageRecordLed = CreateImage(root);
+            DialPasteButton = CreateButton(root);
+            DialPasteButton.PreviewMouseLeftButtonDown += DialPasteButtonLeftUp;
+            OptionButton = CreateButton(root);
+            OptionButton.PreviewMouseLeftButtonDown += OptionButtonLeftUp;
+            DssButton = CreateButton(root);
+            DssButton.Click += DssButton_Click;
+
+            // 電話帳・履歴キー
+            DictionaryButtonImage = CreateImage(root);
+            Dictionary1Button = CreateButton(root);
+            Dictionary1Button.PreviewMouseLeftButtonUp += Dictionary1Button_Click;
+            Dictionary1Button.MouseEnter += MouseEnterDictionary1Button;
+            Dictionary2Button = CreateButton(root);
+            Dictionary2Button.PreviewMouseLeftButtonUp += Dictionary2Button_Click;
+            Dictionary2Button.MouseEnter += MouseEnterDictionary2Button;
+            Dictionary3Button = CreateButton(root);
+            Dictionary3Button.PreviewMouseLeftButtonUp += Dictionary3Button_Click;
+            Dictionary3Button.MouseEnter += MouseEnterDictionary3Button;
+            IncomCallLogButton = CreateButton(root);
+            IncomCallLogButton.PreviewMouseLeftButtonUp += IncomCallLogButton_Click;
+            IncomCallLogButton.MouseEnter += MouseEnterIncomCallLogButton;
+            OutgoCallLogButton = CreateButton(root);
+            OutgoCallLogButton.PreviewMouseLeftButtonUp += OutgoCallLogButton_Click;
+            OutgoCallLogButton.MouseEnter += MouseEnterOutgoCallLogButton;
+            ExpanderButtonImage = CreateImage(root);
+            ExpanderButton = CreateButton(root);
+            ExpanderButton.Click += ExpanderButton_Click;
+
+            // ウィンドウ操作
+            LogoBackGndImage = CreateImage(root);
+            CloseButton = CreateButton(root);
+            CloseButton.PreviewMouseLeftButtonDown += CloseClick;
+            LayoutButton = CreateButton(root);
+            LayoutButton.Click += ChangeWndModeClick;
+            MinimizeButton = CreateButton(root);
+            MinimizeButton.Click += MiniClick;
+            IndicatorStopImage = CreateImage(root);
+            IndicatorImage = CreateImage(root);
+
+            // 表示部
+            DisplayGrid = new Grid();
+            DisplayGrid.MouseLeftButtonDown += EventsCommon_NavClick;
+            DisplayGrid.MouseWheel += EventsCommon_NavClickWheel;
+            root.Children.Add(DisplayGrid);
+            SoftKey1 = CreateButton(root);
+            SoftKey1.Click += SoftKey0_Click;
+            SoftKey2 = CreateButton(root);
+            SoftKey2.Click += SoftKey1_Click;
+            SoftKey3 = CreateButton(root);
+            SoftKey3.Click += SoftKey2_Click;
+            SoftKey4 = CreateButton(root);
+            SoftKey4.Click += SoftKey3_Click;
+
+            Content = root;
+        }
+
+        /// <summary>
+        /// The button is added last, so it lies above both text blocks and receives the clicks.
+        /// Both Click and MouseDoubleClick go to ExpanderDown, so one double click calls it three
+        /// times: once for each Click and once for MouseDoubleClick.
+        /// </summary>
+        private Grid CreateExpanderItem(out TextBlock text, out TextBlock textSub, out Button button, out ToolTip tip)
+        {
+            Grid item = new Grid();
+            text = new TextBlock();
+            textSub = new TextBlock();
+            tip = new ToolTip();
+            button = new Button();
+            button.ToolTip = tip;
+            button.Click += ExpanderDown;
+            button.MouseDoubleClick += ExpanderDown;
+            item.Children.Add(text);
+            item.Children.Add(textSub);
+            item.Children.Add(button);
+            return item;
+        }
+
+        /// <summary>
+        /// The element is attached to its parent before it is returned, so the call order sets the
+        /// z-order.
+        /// </summary>
+        private static Button CreateButton(Panel parent)
+        {
+            Button button = new Button();
+            parent.Children.Add(button);
+            return button;
+        }
+
+        private static Image CreateImage(Panel parent)
+        {
+            Image image = new Image();
+            parent.Children.Add(image);
+            return image;
+        }
+
+    }
+}
