@@ -42,7 +42,7 @@ namespace SoftphoneGUI2 {
                     mLcdMatrix.ClearAll();
                     // The stacked dial digits are reset along with the screen, so the next key
                     // update starts from an empty line.
-                    memset(ref mLcdDigits, 0, GENERIC_BUFFER_SIZE_2);
+                    memset(ref mLcdDigits, 0, GENERIC_BUFFER_SIZE_2, '\0');
                     uint iType = 0;
                     // Blink type 0 is the stop command. Clearing the screen also stops any blink
                     // that is running.
@@ -355,7 +355,7 @@ namespace SoftphoneGUI2 {
                 switch (state) {
                     case 0:
                         mLcdMatrix.ClearAll();
-                        memset(ref mLcdDigits, 0, GENERIC_BUFFER_SIZE_2);
+                        memset(ref mLcdDigits, 0, GENERIC_BUFFER_SIZE_2, '\0');
                         break;
                     case 1: {
                             int iCol = pdata[2];
@@ -618,7 +618,7 @@ namespace SoftphoneGUI2 {
                 // 6 and counts down to 0.
                 if (mKeepAliveSCount == 0) {
                     mKeepAliveSCount = 6;
-                    SendProcCom(31, (int)mProcNotify);
+                    SendProcCom(31, (int)mProcNotify, IntPtr.Zero, 0);
                 } else {
                     mKeepAliveSCount--;
                 }
@@ -668,7 +668,7 @@ namespace SoftphoneGUI2 {
                     this.IsManipulationEnabled = false;
                 }
                 if (mGUI2WindowEvent != 0) {
-                    SendProcCom(30, mGUI2WindowEvent);
+                    SendProcCom(30, mGUI2WindowEvent, IntPtr.Zero, 0);
                     logging("WatchTimerTick: TYPE_WIND_EVENT");
                     mGUI2WindowEvent = 0;
                 }
@@ -772,7 +772,7 @@ namespace SoftphoneGUI2 {
                     if (!SetWaitTimer()) {
                         break;
                     }
-                    SendProcCom(1, LCD_INDEX_E1);
+                    SendProcCom(1, LCD_INDEX_E1, IntPtr.Zero, 0);
                     break;
                 case Key.Escape:
                     if (!SetWaitTimer()) {
@@ -871,7 +871,7 @@ namespace SoftphoneGUI2 {
             mAnyKeyAnswer = false;
             // Any-key answer only applies when that mode is selected, the hook is usable, the LED
             // is red and the phone is ringing.
-            if (mKeyAnswerMode == 0 && HookButton.IsEnabled && this.SpPhoneObj.LedColor == CSoftPhoneCOM.TYPE_SP_RED && mPhoneRing) {
+            if (mKeyAnswerMode == 0 && HookButton.IsEnabled && SpPhoneObj.LedColor == ButtonSub.ELedColors.LED_RED && mPhoneRing) {
                 if (!CheckValidKey(keycode)) {
                     return false;
                 }

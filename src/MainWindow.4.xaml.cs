@@ -534,7 +534,7 @@ namespace SoftphoneGUI2
 	                // animation is running or dial input is in progress. Otherwise it is silently
 	                // dropped.
 	                if ((mHook == true) ||
-                        (SpPhoneObj.LedColor != LAMP_COLOR.NONE) ||
+                        (SpPhoneObj.LedColor != ButtonSub.ELedColors.LED_INACTIVE) ||
 		                (mAppObj.ReturnAnimationFlg() != false) ||
 			            (mDialInputState != false)) {
 			                SendProcCom(TYPE_MGCP_EVENT, PBX_EVENT_18, IntPtr.Zero, 0);

@@ -13,6 +13,21 @@ namespace SoftphoneGUI2
     public partial class MainWindow : Window
     {
         /// <summary>
+        /// スペシャルメニューの初期化: "PROG ... END" の画面では、END キーを消して封止する
+        /// (ウィンドウは自身の閉じるボタンで閉じる)。
+        /// </summary>
+        private void InitSpecialMenuPattern()
+        {
+            menuInfo = new SpecialMenuInfo[1];
+            menuInfo[0].menu = System.Text.Encoding.ASCII.GetBytes("PROG              END   ");
+            menuInfo[0].DelMenu = new byte[] { 0, 0, 0, 1 };
+            menuInfo[0].SoftKey = new byte[] { 0, 1, 2, 3 };
+            menuInfo[0].Index = new byte[] { 0, 0xff, 0xff, 18 };
+            menuInfo[0].Len = new byte[] { 6, 0, 0, 6 };
+            MaxSpMenuInfo = menuInfo.Length;
+        }
+
+        /// <summary>
         /// Checks the first 24 bytes of chr against each menuInfo entry. On the first match it
         /// blanks the excluded soft-key areas in chr and sets the lock flag of each of the four
         /// soft keys. It returns true at the first match, so the order of entries in menuInfo

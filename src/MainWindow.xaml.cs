@@ -16,6 +16,42 @@ namespace SoftphoneGUI2
     /// </summary>
     public partial class MainWindow : Window
     {
+        public MainWindow(App app)
+        {
+            mAppObj = app;
+            InitializeComponent();
+            InitializeDisplay();
+        }
+
+        /// <summary>
+        /// Keeps the engine's window handle, the target of SendProcCom, then creates this window's
+        /// handle, which runs OnSourceInitialized.
+        /// </summary>
+        public void SetPWHandle(IntPtr handle)
+        {
+            mHPWindow = handle;
+            new WindowInteropHelper(this).EnsureHandle();
+        }
+
+        /// <summary>
+        /// ログ出力 (mLogModeが1の時のみ、exeのフォルダのSoftphoneGUI2.logへ追記)
+        /// </summary>
+        public static void logging(string msg)
+        {
+            if (mLogMode != 1)
+            {
+                return;
+            }
+            try
+            {
+                string path = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SoftphoneGUI2.log");
+                System.IO.File.AppendAllText(path, DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss.fff ") + msg + Environment.NewLine);
+            }
+            catch (Exception)
+            {
+            }
+        }
+
         protected override void OnSourceInitialized(EventArgs e)
         {
             base.OnSourceInitialized(e);

@@ -366,6 +366,110 @@ namespace SoftphoneGUI2
             public String lpData;
         };
 
+        //ウィンドウメッセージ・Win32定義
+        public const int WM_SYSCOMMAND = 0x0112;
+        public const int SC_CLOSE = 0xF060;
+        public const int SC_TASKLIST = 0xF130;
+        public const int WM_COPYDATA = 0x004A;
+        public const int GWL_STYLE = -16;
+
+        [DllImport("user32.dll")]
+        private static extern int GetWindowLong(IntPtr hWnd, int nIndex);
+        [DllImport("user32.dll")]
+        private static extern int SetWindowLong(IntPtr hWnd, int nIndex, int dwNewLong);
+        [DllImport("user32.dll")]
+        private static extern IntPtr SendMessage(IntPtr hWnd, int Msg, IntPtr wParam, ref COPYDATASTRUCT lParam);
+
+        //メッセージ種別 (WM_COPYDATAのwParam)
+        public const int TYPE_MGCP_EVENT = 1;
+        public const int TYPE_KEYBOARD_EVENT = 11;
+        public const int TYPE_FLEXIBLECO_EVENT = 12;
+        public const int TYPE_FLEXIBLEREQ_EVENT = 13;
+        public const int TYPE_FLEXIBLEEDIT_EVENT = 14;
+        public const int TYPE_FLEXIBLEDEL_EVENT = 15;
+        public const int TYPE_ERROR_EVENT = 40;
+
+        //MGCPイベント (MGCPKEYCLICKTABLE_ROWの値)
+        public const int PBX_EVENT_0 = (int)MGCPKEYCLICKTABLE_ROW.DIAL0;
+        public const int PBX_EVENT_1 = (int)MGCPKEYCLICKTABLE_ROW.DIAL1;
+        public const int PBX_EVENT_2 = (int)MGCPKEYCLICKTABLE_ROW.DIAL2;
+        public const int PBX_EVENT_3 = (int)MGCPKEYCLICKTABLE_ROW.DIAL3;
+        public const int PBX_EVENT_4 = (int)MGCPKEYCLICKTABLE_ROW.DIAL4;
+        public const int PBX_EVENT_5 = (int)MGCPKEYCLICKTABLE_ROW.DIAL5;
+        public const int PBX_EVENT_6 = (int)MGCPKEYCLICKTABLE_ROW.DIAL6;
+        public const int PBX_EVENT_7 = (int)MGCPKEYCLICKTABLE_ROW.DIAL7;
+        public const int PBX_EVENT_8 = (int)MGCPKEYCLICKTABLE_ROW.DIAL8;
+        public const int PBX_EVENT_9 = (int)MGCPKEYCLICKTABLE_ROW.DIAL9;
+        public const int PBX_EVENT_ASTERISK = (int)MGCPKEYCLICKTABLE_ROW.DIALAST;
+        public const int PBX_EVENT_POUND = (int)MGCPKEYCLICKTABLE_ROW.DIALHASH;
+        public const int LCD_INDEX_E1 = (int)MGCPKEYCLICKTABLE_ROW.HOLD;        // DSSタブ1つのキー数も兼ねる
+        public const int PBX_EVENT_13 = (int)MGCPKEYCLICKTABLE_ROW.TRANSFER;
+        public const int LCD_INDEX_E3 = (int)MGCPKEYCLICKTABLE_ROW.REDIAL;
+        public const int LCD_INDEX_DATA2 = (int)MGCPKEYCLICKTABLE_ROW.MESSAGE;
+        public const int PBX_EVENT_INACTIVE = (int)MGCPKEYCLICKTABLE_ROW.AUTOANS;
+        public const int PBX_EVENT_18 = (int)MGCPKEYCLICKTABLE_ROW.PAUSE;
+        public const int PBX_EVENT_ACK_TONE = (int)MGCPKEYCLICKTABLE_ROW.FWDDND;
+        public const int PBX_EVENT_20 = (int)MGCPKEYCLICKTABLE_ROW.CONF;
+        public const int PBX_EVENT_UNMUTE = (int)MGCPKEYCLICKTABLE_ROW.ENTER;
+        public const int PBX_EVENT_RINGER_OFF = (int)MGCPKEYCLICKTABLE_ROW.CANCEL;
+        public const int PBX_EVENT_MGCPTONE = (int)MGCPKEYCLICKTABLE_ROW.SPPHONE;
+        public const int PBX_EVENT_24 = (int)MGCPKEYCLICKTABLE_ROW.FLASHRECALL;
+        public const int PBX_EVENT_SP_OFF = (int)MGCPKEYCLICKTABLE_ROW.OPTIONS;
+        public const int PBX_EVENT_SP_ON_OFFHOOK = (int)MGCPKEYCLICKTABLE_ROW.DIALPASTE;
+        public const int PBX_EVENT_36 = (int)MGCPKEYCLICKTABLE_ROW.LINE0;
+
+        //キーコード (FKEYの値)
+        public const int VK_KEY1_UP = (int)FKEY.UP;
+        public const int VK_KEY1_DOWN = (int)FKEY.UP;
+        public const int VK_KEY2_UP = (int)FKEY.DOWN;
+        public const int VK_KEY2_DOWN = (int)FKEY.DOWN;
+        public const int VK_KEY3_DOWN = (int)FKEY.ENTER;
+        public const int VK_KEY4_DOWN = (int)FKEY.OFF_HOOK;
+        public const int VK_KEY5_DOWN = (int)FKEY.CANCEL;
+        public const int VK_KEY6_DOWN = (int)FKEY.RIGHT;
+        public const int VK_KEY7_DOWN = (int)FKEY.LEFT;
+        public const int VK_SKYPE_VOLUME_UP = (int)FKEY.ENTER;
+        public const int VK_SKYPE_VOLUME_DOWN = (int)FKEY.CANCEL;
+        public const int VK_SKYPE_MENU_RIGHT = (int)FKEY.RIGHT;
+        public const int VK_SKYPE_MENU_LEFT = (int)FKEY.LEFT;
+        public const int VK_KEY_F0 = (int)FKEY.SOFTKEY_0;
+        public const int VK_KEY_F1 = (int)FKEY.SOFTKEY_1;
+        public const int VK_KEY_F2 = (int)FKEY.SOFTKEY_2;
+        public const int VK_KEY_F3 = (int)FKEY.SOFTKEY_3;
+
+        //LCDコマンド (ESC + 文字列)
+        public const string LCD_CLEAR_SCREEN = "\u001bCS";
+        public const string LCD_CLEAR_LINE = "\u001bCL";
+        public const string LCD_PARTIAL_CLEARNESS = "\u001bCP";
+        public const string LCD_KEY_UPDATEL = "\u001bKL";
+        public const string LCD_KEY_UPDATER = "\u001bKR";
+        public const string LCD_BLINK_TAG = "\u001bBLK";
+        public const string LCD_BLINK_BEGIN = LCD_BLINK_TAG + "1";
+        public const string LCD_BLINK_STOP = LCD_BLINK_TAG + "0";
+        public const string LCD_BLINK_LINE = LCD_BLINK_TAG + "2";
+        public const string LCD_BLINK_STOPLINE = LCD_BLINK_TAG + "3";
+        public const string LCD_NAV_END = "\u001bNE";
+        public const string LCD_DTM_START = "\u001bDT1";
+        public const string LCD_DTM_PAUSE = "\u001bDT2";
+        public const string LCD_DTM_RESTART = "\u001bDT3";
+        public const string LCD_DTM_STOP = "\u001bDT0";
+
+        public const int GENERIC_BUFFER_SIZE_2 = 64;
+        public const string EXE_NAME = "\\SoftphoneGUI2.exe";
+
+        //オプションイベント
+        private enum PROCEVENTSOPTIONTABLE_ROW
+        {
+            MIKEOFF,
+            SCROLLUP,
+            SCROLLDOWN,
+            ENTER,
+            HOOK,
+            CANCEL,
+            VKKEY6,
+            VKKEY7,
+        };
+
         //Static Variables
         private static MainWindow.ThreadState sThreadState = MainWindow.ThreadState.WAIT;
         /// <summary>
@@ -443,6 +547,66 @@ namespace SoftphoneGUI2
             '\u0080', '\u0090', '\u00A0', '\u00B0', '\u00C0', '\u00D0', '\u00E0', '\u00F0'
         };
         private static int mLogMode = 0;
+        private static App mAppObj = null;
+        private static DSSWindow mDssWinObj = null;
+        private static CLangController mLangController = null;
+        private static LcdMatrix mLcdMatrix = null;
+        private static LcdCaptureComponent mLcdCapture = null;
+        private static System.ComponentModel.BackgroundWorker backgBlink = null;
+        private static bool mPhoneRing = false;
+        private static int mKeyAnswerMode = 0;
+        private static string[] expenderdName = null;
+        private static int mLcdCursor = 0;
+        private static ButtonSub SpPhoneObj = null;
+        private static ButtonSub IntercomObj = null;
+        private static ButtonSub MessageObj = null;
+        private static ButtonSub AutodialObj = null;
+        private static ButtonSub AutoansObj = null;
+        private static ButtonSub FwdDndObj = null;
+        private static ButtonSub ConfObj = null;
+        private static ButtonSub RecordObj = null;
+        private static ButtonSub PauseObj = null;
+        private static ButtonSub RedialObj = null;
+        private static ButtonSub TransferObj = null;
+        private static ButtonSub FlashRecallObj = null;
+        private static ButtonSub HoldObj = null;
+        private static ButtonSub VolumeDownObj = null;
+        private static ButtonSub VolumeUpObj = null;
+        private static ButtonSub DialPasteObj = null;
+        private static ButtonSub OptionObj = null;
+        private static ButtonSub DssObj = null;
+        private static ButtonSub Dial0Obj = null;
+        private static ButtonSub Dial1Obj = null;
+        private static ButtonSub Dial2Obj = null;
+        private static ButtonSub Dial3Obj = null;
+        private static ButtonSub Dial4Obj = null;
+        private static ButtonSub Dial5Obj = null;
+        private static ButtonSub Dial6Obj = null;
+        private static ButtonSub Dial7Obj = null;
+        private static ButtonSub Dial8Obj = null;
+        private static ButtonSub Dial9Obj = null;
+        private static ButtonSub AsteriskObj = null;
+        private static ButtonSub SharpObj = null;
+
+        //Instance Variables
+        private IntPtr mHPWindow = IntPtr.Zero;
+        private bool mIsEngineReady = false;
+        private bool mShiftFlg = false;
+        private bool mAltFlg = false;
+        private bool mCtrlFlg = false;
+        private bool mAnyKeyAnswer = false;
+        private int dbg_word_cnt = 0;
+        private SpecialMenuInfo[] menuInfo = null;
+        private int MaxSpMenuInfo = 0;
+        private int[] NaviNo = new int[5];
+        private int NaviModeChackNo = 0;
+        private bool[] SoftKeyShortCutRock = new bool[4];
+        internal System.Windows.Controls.Button[] SoftKeyButton = null;
+        private System.Windows.Media.Brush DialBackground = null;
+        private System.Windows.Media.Brush VolBackground = null;
+        private System.Windows.Media.Brush VolBorder = null;
+        private System.ComponentModel.BackgroundWorker backgMsgCopy = null;
+        private System.ComponentModel.BackgroundWorker backgMsgCopyInt = null;
 
         // Nested Types
         public class ListBoxStyleSelector : StyleSelector

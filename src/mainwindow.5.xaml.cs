@@ -26,7 +26,7 @@ namespace SoftphoneGUI2
             // The pause event is sent only while a call is in progress in some form: handset up,
             // the phone object's LED lit, the return animation running, or digits being entered.
             // When idle, the press does nothing.
-            if (mHook || (SpPhoneObj.LedColor != Button.ButtonLedColor.None) || mAppObj.ReturnAnimationFlg() || mDialInputState)
+            if (mHook || (SpPhoneObj.LedColor != ButtonSub.ELedColors.LED_INACTIVE) || mAppObj.ReturnAnimationFlg() || mDialInputState)
             {
                 SendProcCom(1, 18, IntPtr.Zero, 0);
             }
@@ -44,7 +44,7 @@ namespace SoftphoneGUI2
         {
             // Autodial only opens the system directory (the same path as the second directory
             // tab). It must be idle, on the top screen, and not in STORE mode.
-            if (mHook || (SpPhoneObj.LedColor != Button.ButtonLedColor.None) || mAppObj.ReturnAnimationFlg() || TopFlg != true || StoreFlg == true)
+            if (mHook || (SpPhoneObj.LedColor != ButtonSub.ELedColors.LED_INACTIVE) || mAppObj.ReturnAnimationFlg() || TopFlg != true || StoreFlg == true)
                 return;
             Dictionary2Button_Click(null, null);
         }
@@ -93,9 +93,9 @@ namespace SoftphoneGUI2
         private bool SetWaitTimer()
         {
             // This is the single gate shared by every key handler. Only the call that finds the
-            // state at NONE gets true and starts the timer thread. Every other call is logged and
-            // returns false until the state is NONE again.
-            if (sThreadState == ThreadState.NONE)
+            // state at WAIT gets true and starts the timer thread. Every other call is logged and
+            // returns false until the timer thread sets the state back to WAIT.
+            if (sThreadState == ThreadState.WAIT)
             {
                 // The state is set before the thread starts, so a second click arriving during
                 // thread start-up already sees the gate closed.
@@ -117,8 +117,7 @@ namespace SoftphoneGUI2
             {
                 // TYPE_FLEXIBLEREQ_EVENT is used here as the sleep length in milliseconds.
                 Thread.Sleep(TYPE_FLEXIBLEREQ_EVENT);
-                // The thread leaves the state at WAIT, not NONE. The gate reopens only where the
-                // state is set back to NONE.
+                // Setting the state back to WAIT reopens the gate for the next press.
                 sThreadState = ThreadState.WAIT;
                 logging("SetWaitTimer end");
             }
@@ -179,7 +178,7 @@ namespace SoftphoneGUI2
             // ExpanderChackSubFlg tells the matching release to do nothing.
             if(!SetWaitTimer())
                 return;
-            if (!mHook && SpPhoneObj.LedColor == Button.ButtonLedColor.None && !mAppObj.ReturnAnimationFlg() && !ExpanderChack(true))
+            if (!mHook && SpPhoneObj.LedColor == ButtonSub.ELedColors.LED_INACTIVE && !mAppObj.ReturnAnimationFlg() && !ExpanderChack(true))
             {
                 ExpanderChackSubFlg = true; //エクスパンダー画面チャック結果NG
                 return;
@@ -208,7 +207,7 @@ namespace SoftphoneGUI2
         {
             // This consumes the release that belongs to a press rejected by the expander check,
             // and clears the flag so the next press-release pair is handled normally.
-            if (!mHook && SpPhoneObj.LedColor == Button.ButtonLedColor.None && !mAppObj.ReturnAnimationFlg() && ExpanderChackSubFlg)
+            if (!mHook && SpPhoneObj.LedColor == ButtonSub.ELedColors.LED_INACTIVE && !mAppObj.ReturnAnimationFlg() && ExpanderChackSubFlg)
             {
                 ExpanderChackSubFlg = false;    //エクスパンダー画面チャックOK
                 return;
@@ -262,7 +261,7 @@ if (!SetWaitTimer())
                 logging("block!!" + mKeyBlock + ":" + mLcdReturnFlg + "\n");
                 return;
             }
-            if (!mHook && SpPhoneObj.LedColor == Button.ButtonLedColor.None && !mAppObj.ReturnAnimationFlg())
+            if (!mHook && SpPhoneObj.LedColor == ButtonSub.ELedColors.LED_INACTIVE && !mAppObj.ReturnAnimationFlg())
             {
                 // Pressing any tab while an expander is open closes it instead of switching tabs.
                 // The return count is set to 2 for a quick return.
@@ -320,7 +319,7 @@ if (!SetWaitTimer())
                 logging("block!!" + mKeyBlock + ":" + mLcdReturnFlg);
                 return;
             }
-            if (!mHook && SpPhoneObj.LedColor == Button.ButtonLedColor.None && !mAppObj.ReturnAnimationFlg())
+            if (!mHook && SpPhoneObj.LedColor == ButtonSub.ELedColors.LED_INACTIVE && !mAppObj.ReturnAnimationFlg())
             {
                 if (expenderFlg == true)
                 {
@@ -369,7 +368,7 @@ if (!SetWaitTimer())
                 logging("block!!" + mKeyBlock + ":" + mLcdReturnFlg);
                 return;
             }
-            if (!mHook && SpPhoneObj.LedColor == Button.ButtonLedColor.None && !mAppObj.ReturnAnimationFlg())
+            if (!mHook && SpPhoneObj.LedColor == ButtonSub.ELedColors.LED_INACTIVE && !mAppObj.ReturnAnimationFlg())
             {
                 if (expenderFlg == true)
                 {
@@ -416,7 +415,7 @@ if (!SetWaitTimer())
                 logging("block!!" + mKeyBlock + ":" + mLcdReturnFlg);
                 return;
             }
-            if (!mHook && SpPhoneObj.LedColor == Button.ButtonLedColor.None && !mAppObj.ReturnAnimationFlg())
+            if (!mHook && SpPhoneObj.LedColor == ButtonSub.ELedColors.LED_INACTIVE && !mAppObj.ReturnAnimationFlg())
             {
                 if (expenderFlg == true)
                 {
@@ -471,7 +470,7 @@ if (!SetWaitTimer())
                 logging("block!!" + mKeyBlock + ":" + mLcdReturnFlg);
                 return;
             }
-            if (!mHook && SpPhoneObj.LedColor == Button.ButtonLedColor.None && !mAppObj.ReturnAnimationFlg())
+            if (!mHook && SpPhoneObj.LedColor == ButtonSub.ELedColors.LED_INACTIVE && !mAppObj.ReturnAnimationFlg())
             {
                 if (expenderFlg == true)
                 {
