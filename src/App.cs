@@ -52,7 +52,7 @@ namespace SoftphoneGUI2
             var uri = pass + @"\images\27_title_message_alert_red.gif";
             var image = new BitmapImage();
             image.BeginInit();
-            image.UriSource = new Uri(uri, UriKind.Relative);
+            image.UriSource = new Uri(uri, UriKind.Absolute);
             image.EndInit();
             ImageBehavior.SetAnimatedSource(mainWindow.IndicatorImage, image);
         }
@@ -66,7 +66,7 @@ namespace SoftphoneGUI2
             var uri = pass + @"\images\27_title_message_alert_orange.gif";
             var image = new BitmapImage();
             image.BeginInit();
-            image.UriSource = new Uri(uri, UriKind.Relative);
+            image.UriSource = new Uri(uri, UriKind.Absolute);
             image.EndInit();
             ImageBehavior.SetAnimatedSource(mainWindow.IndicatorImage, image);
         }
@@ -77,7 +77,7 @@ namespace SoftphoneGUI2
             var uri = pass + @"\images\27_title_message_alert_green.gif";
                 var image = new BitmapImage();
                 image.BeginInit();
-                image.UriSource = new Uri(uri, UriKind.Relative);
+                image.UriSource = new Uri(uri, UriKind.Absolute);
                 image.EndInit();
                 ImageBehavior.SetAnimatedSource(mainWindow.IndicatorImage, image);
 

@@ -871,7 +871,7 @@ namespace SoftphoneGUI2 {
             mAnyKeyAnswer = false;
             // Any-key answer only applies when that mode is selected, the hook is usable, the LED
             // is red and the phone is ringing.
-            if (mKeyAnswerMode == 0 && HookButton.IsEnabled && SpPhoneObj.LedColor == ButtonSub.ELedColors.LED_RED && mPhoneRing) {
+            if (mKeyAnswerMode != 0 && HookButton.IsEnabled && SpPhoneObj.LedColor == ButtonSub.ELedColors.LED_RED && mPhoneRing) {
                 if (!CheckValidKey(keycode)) {
                     return false;
                 }

@@ -1,6 +1,9 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Media;
+using System.Windows.Media.Imaging;
+using System.Globalization;
 using System.Windows.Threading;
 using System.Diagnostics;
 using System.Threading;
@@ -554,7 +557,7 @@ namespace SoftphoneGUI2
         private static LcdCaptureComponent mLcdCapture = null;
         private static System.ComponentModel.BackgroundWorker backgBlink = null;
         private static bool mPhoneRing = false;
-        private static int mKeyAnswerMode = 0;
+        private static int mKeyAnswerMode = 1;     // 0以外: 着信中は任意のキーで応答
         private static string[] expenderdName = null;
         private static int mLcdCursor = 0;
         private static ButtonSub SpPhoneObj = null;
@@ -732,152 +735,246 @@ namespace SoftphoneGUI2
             GUIMainWindow.PreviewKeyDown += KeyDownPressEventPreview;
             GUIMainWindow.KeyDown += KeyDownPressEvent;
             GUIMainWindow.PreviewLostKeyboardFocus += PreviewLostKeyEvent;
+            GUIMainWindow.Title = "SoftphoneGUI2";
+            GUIMainWindow.Width = 460;
+            GUIMainWindow.Height = 500;
+            GUIMainWindow.ResizeMode = ResizeMode.NoResize;
+            GUIMainWindow.WindowStyle = WindowStyle.None;
 
             Grid root = new Grid();
 
             // 電話帳エキスパンダー
             DicExpander = new Expander();
-            StackPanel expanderPanel = new StackPanel();
-            expanderPanel.Children.Add(CreateExpanderItem(out ExpanderText0, out ExpanderTextSub0, out ExpanderButton0, out ExpanderTip0));
-            expanderPanel.Children.Add(CreateExpanderItem(out ExpanderText1, out ExpanderTextSub1, out ExpanderButton1, out ExpanderTip1));
-            expanderPanel.Children.Add(CreateExpanderItem(out ExpanderText2, out ExpanderTextSub2, out ExpanderButton2, out ExpanderTip2));
-            expanderPanel.Children.Add(CreateExpanderItem(out ExpanderText3, out ExpanderTextSub3, out ExpanderButton3, out ExpanderTip3));
-            expanderPanel.Children.Add(CreateExpanderItem(out ExpanderText4, out ExpanderTextSub4, out ExpanderButton4, out ExpanderTip4));
+            Place(DicExpander, 0, 500, 460, 154);
+            Grid expanderPanel = new Grid();
+            expanderPanel.Children.Add(CreateExpanderItem(0, out ExpanderText0, out ExpanderTextSub0, out ExpanderButton0, out ExpanderTip0));
+            expanderPanel.Children.Add(CreateExpanderItem(1, out ExpanderText1, out ExpanderTextSub1, out ExpanderButton1, out ExpanderTip1));
+            expanderPanel.Children.Add(CreateExpanderItem(2, out ExpanderText2, out ExpanderTextSub2, out ExpanderButton2, out ExpanderTip2));
+            expanderPanel.Children.Add(CreateExpanderItem(3, out ExpanderText3, out ExpanderTextSub3, out ExpanderButton3, out ExpanderTip3));
+            expanderPanel.Children.Add(CreateExpanderItem(4, out ExpanderText4, out ExpanderTextSub4, out ExpanderButton4, out ExpanderTip4));
             PrevNextImg = CreateImage(expanderPanel);
+            Place(PrevNextImg, 150, 102, 160, 24);
             Button prevButton = CreateButton(expanderPanel);
+            Place(prevButton, 150, 102, 80, 24);
             prevButton.Click += Expander_Button_Prev;
             Button nextButton = CreateButton(expanderPanel);
+            Place(nextButton, 230, 102, 80, 24);
             nextButton.Click += Expander_Button_Next;
             DicExpander.Content = expanderPanel;
             root.Children.Add(DicExpander);
 
             // ダイヤルキー
             DialButtonBase = CreateImage(root);
+            Place(DialButtonBase, 306, 391, 154, 105);
             HookButton = CreateButton(root);
+            Place(HookButton, 20, 380, 100, 100);
+            ControlTemplate hookTemplate = new ControlTemplate(typeof(Button));
+            hookTemplate.VisualTree = new FrameworkElementFactory(typeof(Image), "HookButtonImage");
+            hookTemplate.VisualTree.SetValue(Image.SourceProperty, new BitmapImage(new Uri(@"images\13_On_hook_btn_wait.png", UriKind.Relative)));
+            HookButton.Template = hookTemplate;
+            HookButton.ApplyTemplate();
             HookButton.PreviewMouseLeftButtonDown += HookButtonLeftDown;
             HookButton.PreviewMouseLeftButtonUp += HookButtonLeftUp;
             HookButton.MouseEnter += MouseEnterHookButton;
             Dial0Button = CreateButton(root);
+            Place(Dial0Button, 360, 470, 46, 22);
             Dial0Button.PreviewMouseLeftButtonUp += Dial0ButtonLeftUp;
             Dial1Button = CreateButton(root);
+            Place(Dial1Button, 310, 395, 46, 22);
             Dial1Button.PreviewMouseLeftButtonUp += Dial1ButtonLeftUp;
             Dial2Button = CreateButton(root);
+            Place(Dial2Button, 360, 395, 46, 22);
             Dial2Button.PreviewMouseLeftButtonUp += Dial2ButtonLeftUp;
             Dial3Button = CreateButton(root);
+            Place(Dial3Button, 410, 395, 46, 22);
             Dial3Button.PreviewMouseLeftButtonUp += Dial3ButtonLeftUp;
             Dial4Button = CreateButton(root);
+            Place(Dial4Button, 310, 420, 46, 22);
             Dial4Button.PreviewMouseLeftButtonUp += Dial4ButtonLeftUp;
             Dial5Button = CreateButton(root);
+            Place(Dial5Button, 360, 420, 46, 22);
             Dial5Button.PreviewMouseLeftButtonUp += Dial5ButtonLeftUp;
             Dial6Button = CreateButton(root);
+            Place(Dial6Button, 410, 420, 46, 22);
             Dial6Button.PreviewMouseLeftButtonUp += Dial6ButtonLeftUp;
             Dial7Button = CreateButton(root);
+            Place(Dial7Button, 310, 445, 46, 22);
             Dial7Button.PreviewMouseLeftButtonUp += Dial7ButtonLeftUp;
             Dial8Button = CreateButton(root);
+            Place(Dial8Button, 360, 445, 46, 22);
             Dial8Button.PreviewMouseLeftButtonUp += Dial8ButtonLeftUp;
             Dial9Button = CreateButton(root);
+            Place(Dial9Button, 410, 445, 46, 22);
             Dial9Button.PreviewMouseLeftButtonUp += Dial9ButtonLeftUp;
             AsteriskButton = CreateButton(root);
+            Place(AsteriskButton, 310, 470, 46, 22);
             AsteriskButton.PreviewMouseLeftButtonUp += DialAsteriskButtonLeftUp;
             SharpButton = CreateButton(root);
+            Place(SharpButton, 410, 470, 46, 22);
             SharpButton.PreviewMouseLeftButtonUp += SharpButtonLeftUp;
 
             // 機能キー
             RedialButton = CreateButton(root);
+            Place(RedialButton, 135, 365, 70, 22);
             RedialButton.PreviewMouseLeftButtonUp += RedialButtonLeftUp;
             TransferButton = CreateButton(root);
+            Place(TransferButton, 210, 365, 70, 22);
             TransferButton.PreviewMouseLeftButtonUp += TransferButtonLeftUp;
             FlashRecallButton = CreateButton(root);
+            Place(FlashRecallButton, 135, 390, 70, 22);
             FlashRecallButton.PreviewMouseLeftButtonUp += FlashRecallButtonLeftUp;
             HoldButton = CreateButton(root);
+            Place(HoldButton, 215, 390, 70, 22);
             HoldButton.PreviewMouseLeftButtonUp += HoldButtonLeftUp;
 
             // 音量キー
             VolumeButtonImage = CreateImage(root);
+            Place(VolumeButtonImage, 50, 262, 40, 92);
             VolumeDownButton = CreateButton(root);
+            Place(VolumeDownButton, 50, 310, 40, 44);
             VolumeDownButton.PreviewMouseLeftButtonDown += VolumeDownButtonLeftDown;
             VolumeDownButton.PreviewMouseLeftButtonUp += VolumeDownButtonLeftUp;
             VolumeDownButton.MouseEnter += MouseEnterVolumeDownButton;
             VolumeUpButton = CreateButton(root);
+            Place(VolumeUpButton, 50, 262, 40, 44);
             VolumeUpButton.PreviewMouseLeftButtonDown += VolumeUpButtonLeftDown;
             VolumeUpButton.PreviewMouseLeftButtonUp += VolumeUpButtonLeftUp;
             VolumeUpButton.MouseEnter += MouseEnterVolumeUpButton;
 
             // LED付き機能キー
             ConfButton = CreateButton(root);
+            Place(ConfButton, 150, 303, 46, 22);
             ConfButton.PreviewMouseLeftButtonUp += ConfButtonLeftUp;
             ImageConfLed = CreateImage(root);
+            Place(ImageConfLed, 168, 290, 10, 8);
             FwdDndButton = CreateButton(root);
+            Place(FwdDndButton, 200, 303, 46, 22);
             FwdDndButton.PreviewMouseLeftButtonUp += FwdDndButtonLeftUp;
             ImageFwdDndLed = CreateImage(root);
+            Place(ImageFwdDndLed, 218, 290, 10, 8);
             PauseButton = CreateButton(root);
+            Place(PauseButton, 190, 248, 60, 24);
             PauseButton.PreviewMouseLeftButtonUp += PauseButtonLeftUp;
             AutoansButton = CreateButton(root);
+            Place(AutoansButton, 270, 216, 60, 24);
             AutoansButton.PreviewMouseLeftButtonUp += AutoansButtonLeftUp;
             ImageAutoansLed = CreateImage(root);
+            Place(ImageAutoansLed, 260, 224, 8, 8);
             AutodialButton = CreateButton(root);
+            Place(AutodialButton, 190, 216, 60, 24);
             AutodialButton.PreviewMouseLeftButtonUp += AutodialButtonLeftUp;
             ImageAutoDialLed = CreateImage(root);
+            Place(ImageAutoDialLed, 180, 224, 8, 8);
             IntercomButton = CreateButton(root);
+            Place(IntercomButton, 350, 216, 60, 24);
             IntercomButton.PreviewMouseLeftButtonUp += IntercomButtonLeftUp;
             ImageIntercomLed = CreateImage(root);
+            Place(ImageIntercomLed, 340, 224, 8, 8);
             MessageButton = CreateButton(root);
+            Place(MessageButton, 110, 216, 60, 24);
             MessageButton.PreviewMouseLeftButtonUp += MessageButtonLeftUp;
             ImageMessageLed = CreateImage(root);
+            Place(ImageMessageLed, 100, 224, 8, 8);
             RecordButton = CreateButton(root);
+            Place(RecordButton, 110, 248, 60, 24);
             RecordButton.PreviewMouseLeftButtonDown += RecordButtonLeftUp;
             ImageRecordLed = CreateImage(root);
+            Place(ImageRecordLed, 100, 256, 8, 8);
             DialPasteButton = CreateButton(root);
+            Place(DialPasteButton, 270, 248, 60, 24);
             DialPasteButton.PreviewMouseLeftButtonDown += DialPasteButtonLeftUp;
             OptionButton = CreateButton(root);
+            Place(OptionButton, 350, 248, 60, 24);
             OptionButton.PreviewMouseLeftButtonDown += OptionButtonLeftUp;
             DssButton = CreateButton(root);
+            Place(DssButton, 270, 303, 60, 22);
             DssButton.Click += DssButton_Click;
 
             // 電話帳・履歴キー
             DictionaryButtonImage = CreateImage(root);
+            Place(DictionaryButtonImage, 14, 182, 360, 24);
             Dictionary1Button = CreateButton(root);
+            Place(Dictionary1Button, 14, 182, 72, 24);
             Dictionary1Button.PreviewMouseLeftButtonUp += Dictionary1Button_Click;
             Dictionary1Button.MouseEnter += MouseEnterDictionary1Button;
             Dictionary2Button = CreateButton(root);
+            Place(Dictionary2Button, 86, 182, 72, 24);
             Dictionary2Button.PreviewMouseLeftButtonUp += Dictionary2Button_Click;
             Dictionary2Button.MouseEnter += MouseEnterDictionary2Button;
             Dictionary3Button = CreateButton(root);
+            Place(Dictionary3Button, 158, 182, 72, 24);
             Dictionary3Button.PreviewMouseLeftButtonUp += Dictionary3Button_Click;
             Dictionary3Button.MouseEnter += MouseEnterDictionary3Button;
             IncomCallLogButton = CreateButton(root);
+            Place(IncomCallLogButton, 230, 182, 72, 24);
             IncomCallLogButton.PreviewMouseLeftButtonUp += IncomCallLogButton_Click;
             IncomCallLogButton.MouseEnter += MouseEnterIncomCallLogButton;
             OutgoCallLogButton = CreateButton(root);
+            Place(OutgoCallLogButton, 302, 182, 72, 24);
             OutgoCallLogButton.PreviewMouseLeftButtonUp += OutgoCallLogButton_Click;
             OutgoCallLogButton.MouseEnter += MouseEnterOutgoCallLogButton;
             ExpanderButtonImage = CreateImage(root);
+            Place(ExpanderButtonImage, 386, 182, 60, 24);
             ExpanderButton = CreateButton(root);
+            Place(ExpanderButton, 386, 182, 60, 24);
             ExpanderButton.Click += ExpanderButton_Click;
 
             // ウィンドウ操作
             LogoBackGndImage = CreateImage(root);
+            Place(LogoBackGndImage, 0, 0, 460, 28);
             CloseButton = CreateButton(root);
+            Place(CloseButton, 428, 4, 28, 20);
             CloseButton.PreviewMouseLeftButtonDown += CloseClick;
             LayoutButton = CreateButton(root);
+            Place(LayoutButton, 364, 4, 28, 20);
             LayoutButton.Click += ChangeWndModeClick;
             MinimizeButton = CreateButton(root);
+            Place(MinimizeButton, 396, 4, 28, 20);
             MinimizeButton.Click += MiniClick;
             IndicatorStopImage = CreateImage(root);
+            Place(IndicatorStopImage, 306, 4, 20, 20);
             IndicatorImage = CreateImage(root);
+            Place(IndicatorImage, 332, 4, 20, 20);
 
             // 表示部
             DisplayGrid = new Grid();
+            Place(DisplayGrid, 14, 32, 432, 144);
+            // 6行×24桁のセル: 子のインデックスとTagは row*24+col
+            for (int cell = 0; cell < 6 * 24; cell++)
+            {
+                Image lcdCell = CreateImage(DisplayGrid);
+                Place(lcdCell, (cell % 24) * 18, (cell / 24) * 24, 18, 24);
+                lcdCell.Tag = cell.ToString();
+                lcdCell.SetBinding(Image.SourceProperty, "ImageSrc");
+            }
+            // LCD文字リソース src_0020～src_00FF: 固定セルに描いた文字
+            Typeface lcdFace = new Typeface("Consolas");
+            for (int code = 0x20; code <= 0xFF; code++)
+            {
+                FormattedText glyph = new FormattedText(((char)code).ToString(), CultureInfo.InvariantCulture, FlowDirection.LeftToRight, lcdFace, 20, GetLcdForeColor(), 1.0);
+                DrawingGroup drawing = new DrawingGroup();
+                drawing.Children.Add(new GeometryDrawing(Brushes.Transparent, null, new RectangleGeometry(new Rect(0, 0, 18, 24))));
+                drawing.Children.Add(new GeometryDrawing(GetLcdForeColor(), null, glyph.BuildGeometry(new Point((18 - glyph.WidthIncludingTrailingWhitespace) / 2, 0))));
+                Resources[String.Format("src_{0:X4}", code)] = new DrawingImage(drawing);
+            }
             DisplayGrid.MouseLeftButtonDown += EventsCommon_NavClick;
             DisplayGrid.MouseWheel += EventsCommon_NavClickWheel;
             root.Children.Add(DisplayGrid);
             SoftKey1 = CreateButton(root);
+            Place(SoftKey1, 14, 152, 108, 24);
+            SoftKey1.Opacity = 0;
             SoftKey1.Click += SoftKey0_Click;
             SoftKey2 = CreateButton(root);
+            Place(SoftKey2, 122, 152, 108, 24);
+            SoftKey2.Opacity = 0;
             SoftKey2.Click += SoftKey1_Click;
             SoftKey3 = CreateButton(root);
+            Place(SoftKey3, 230, 152, 108, 24);
+            SoftKey3.Opacity = 0;
             SoftKey3.Click += SoftKey2_Click;
             SoftKey4 = CreateButton(root);
+            Place(SoftKey4, 338, 152, 108, 24);
+            SoftKey4.Opacity = 0;
             SoftKey4.Click += SoftKey3_Click;
 
             Content = root;
@@ -888,13 +985,20 @@ namespace SoftphoneGUI2
         /// Both Click and MouseDoubleClick go to ExpanderDown, so one double click calls it three
         /// times: once for each Click and once for MouseDoubleClick.
         /// </summary>
-        private Grid CreateExpanderItem(out TextBlock text, out TextBlock textSub, out Button button, out ToolTip tip)
+        private Grid CreateExpanderItem(int no, out TextBlock text, out TextBlock textSub, out Button button, out ToolTip tip)
         {
             Grid item = new Grid();
+            Place(item, 0, no * 20, 460, 20);
             text = new TextBlock();
+            Place(text, 0, 0, 230, 20);
             textSub = new TextBlock();
+            Place(textSub, 230, 0, 230, 20);
             tip = new ToolTip();
             button = new Button();
+            Place(button, 0, 0, 460, 20);
+            // The entry's row, which ExpanderDown reads. The button is see-through over the texts.
+            button.Tag = no;
+            button.Opacity = 0;
             button.ToolTip = tip;
             button.Click += ExpanderDown;
             button.MouseDoubleClick += ExpanderDown;
@@ -913,6 +1017,18 @@ namespace SoftphoneGUI2
             Button button = new Button();
             parent.Children.Add(button);
             return button;
+        }
+
+        /// <summary>
+        /// Places the element at (left, top) of its parent, with a fixed size.
+        /// </summary>
+        private static void Place(FrameworkElement element, double left, double top, double width, double height)
+        {
+            element.HorizontalAlignment = HorizontalAlignment.Left;
+            element.VerticalAlignment = VerticalAlignment.Top;
+            element.Margin = new Thickness(left, top, 0, 0);
+            element.Width = width;
+            element.Height = height;
         }
 
         private static Image CreateImage(Panel parent)

@@ -146,21 +146,22 @@ namespace SoftphoneGUI2
         private void SetDssTimer()
         {
             // Each call starts its own thread with no de-duplication. Several requests can be
-            // pending at the same time.
-            Thread td = new Thread(ThreadFunctionDssTimer);
+            // pending at the same time, so each thread takes the key number set for it now.
+            int no = DssRequestNo;
+            Thread td = new Thread(() => ThreadFunctionDssTimer(no));
             td.Start();
         }
         /// <summary>
         /// DSS状態問い合わせ用ﾀｲﾏのｽﾚｯﾄﾞの実行
         /// </summary>
-        private void ThreadFunctionDssTimer()
+        private void ThreadFunctionDssTimer(int no)
         {
             try
             {
-                // The request is sent two seconds after the timer is set. DssRequestNo is read
-                // only when the thread wakes, not when the timer was set.
+                // The request is sent two seconds after the timer is set, for the key number
+                // taken when the timer was set.
                 Thread.Sleep(2000);
-                SendProcCom(TYPE_FLEXIBLEREQ_EVENT, DssRequestNo, IntPtr.Zero, 0);
+                SendProcCom(TYPE_FLEXIBLEREQ_EVENT, no, IntPtr.Zero, 0);
             }
             catch (Exception e)
             {
