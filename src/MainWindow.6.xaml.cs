@@ -21,7 +21,6 @@ namespace SoftphoneGUI2
             menuInfo = new SpecialMenuInfo[1];
             menuInfo[0].menu = System.Text.Encoding.ASCII.GetBytes("PROG              END   ");
             menuInfo[0].DelMenu = new byte[] { 0, 0, 0, 1 };
-            menuInfo[0].SoftKey = new byte[] { 0, 1, 2, 3 };
             menuInfo[0].Index = new byte[] { 0, 0xff, 0xff, 18 };
             menuInfo[0].Len = new byte[] { 6, 0, 0, 6 };
             MaxSpMenuInfo = menuInfo.Length;
