@@ -143,6 +143,14 @@ namespace SoftphoneGUI2
                     chr[i] = (byte)label[i];
                 }
                 int[] slots = mBaseObj.DisplayMenuButton(label, chr);
+                // A special menu blanks the labels of its locked keys in chr.
+                for (int i = 0; i < COLUMNS && draw; i++)
+                {
+                    if (chr[i] != (byte)label[i])
+                    {
+                        mBaseObj.DisplayStrImage((char)chr[i], i, SOFTKEY_ROW);
+                    }
+                }
                 for (int i = 0; i < mBaseObj.SoftKeyButton.Length; i++)
                 {
                     mBaseObj.SoftKeyButton[i].Visibility = (slots[i] != 0) ? Visibility.Hidden : Visibility.Visible;

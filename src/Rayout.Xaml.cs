@@ -761,6 +761,10 @@ namespace SoftphoneGUI2
             Place(nextButton, 230, 102, 80, 24);
             nextButton.Click += Expander_Button_Next;
             DicExpander.Content = expanderPanel;
+            // Content only, no header toggle: ExpanderControl alone opens and closes it.
+            ControlTemplate expanderTemplate = new ControlTemplate(typeof(Expander));
+            expanderTemplate.VisualTree = new FrameworkElementFactory(typeof(ContentPresenter));
+            DicExpander.Template = expanderTemplate;
             root.Children.Add(DicExpander);
 
             // ダイヤルキー
