@@ -46,7 +46,7 @@ namespace SoftphoneGUI2
 
         private DispatcherTimer mBlinkTimer;
         int mCurrentSpeed;
-        private static int counter = 0;
+        private int counter = 0;
 
         private int mFlexibleNo = -1;
 
@@ -212,8 +212,8 @@ namespace SoftphoneGUI2
         {
             // Speeds 1 and 3 are semi-integration. Each frame is 8 ticks: the LED toggles during
             // the first four and stays dark for the last four. For example, BLINK_30SINT gives
-            // 0.25 s × 8 = 2 s per frame, 30 frames a minute. counter is static, so all buttons
-            // share one frame phase.
+            // 0.25 s × 8 = 2 s per frame, 30 frames a minute. Each button keeps its own counter,
+            // so other blinking buttons don't advance its frame.
             if (this.mCurrentSpeed == 1 | this.mCurrentSpeed == 3)
             {
                 counter = (counter + 1) % 8;

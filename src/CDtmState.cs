@@ -24,7 +24,7 @@ namespace SoftphoneGUI2
         private string mDtmString;
 
         [DllImport("msvcrt", EntryPoint = "vsprintf", CallingConvention = CallingConvention.Cdecl)]
-        static extern int vsprintf(char[] str, string format, System.IntPtr args);
+        static extern int vsprintf([In, Out] char[] str, string format, System.IntPtr args);
 
         public CDtmState()
         {
@@ -36,7 +36,8 @@ namespace SoftphoneGUI2
             mPosOffset = (0);
             mInfoAction = (0);
             mInfoFormat = (0);
-            mDtmFormatCount = (0);
+            // One format is known: the "%d:%02d'%02d" timer text of GetFormattedTime.
+            mDtmFormatCount = (1);
         }
 
         // デストラクター（古い）
@@ -108,14 +109,16 @@ namespace SoftphoneGUI2
             hour = (UInt32)(temp / (60 * 60));
 
             char[] tempChar = new char[255];
-            int[] iArray = new int[3];
-            iArray[0] = (int)hour;
-            iArray[1] = (int)min;
-            iArray[2] = (int)sec;
-            // The three ints are stored in the order the format string consumes them.
-            IntPtr buf = Marshal.AllocCoTaskMem(Marshal.SizeOf(typeof(int)) * 3);
+            IntPtr[] iArray = new IntPtr[3];
+            iArray[0] = new IntPtr(hour);
+            iArray[1] = new IntPtr(min);
+            iArray[2] = new IntPtr(sec);
+            // The three ints are stored in the order the format string consumes them, each in a
+            // pointer-sized slot as a va_list holds them (8 bytes in a 64-bit process).
+            IntPtr buf = Marshal.AllocCoTaskMem(IntPtr.Size * 3);
             Marshal.Copy(iArray, 0, buf, 3);
             vsprintf(tempChar, "%d:%02d'%02d", buf);
+            Marshal.FreeCoTaskMem(buf);
             string tempStr = new string(tempChar);
             // tempStr.Length is always 255, the whole buffer including its padding.
             MainWindow.CopyMemory(ref out_data, 0, ref tempChar, 0, tempStr.Length);

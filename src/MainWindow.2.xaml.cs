@@ -150,11 +150,11 @@ namespace SoftphoneGUI2
                     st1 = (COPYDATASTRUCT)System.Runtime.InteropServices.Marshal.PtrToStructure(lParam, typeof(COPYDATASTRUCT));
                     if (st1.cbData > 0)
                     {
-                        // The size is rounded up by one int so a payload that is not a whole
-                        // multiple of 4 bytes is still covered, for example cbData 6 gives 6/4+1 =
-                        // 2 ints; only outdata[0] is used, so the key state is the first 4 bytes
-                        // of the payload.
-                        int nsiz = st1.cbData / 4 + 1;
+                        // The size is rounded up to whole ints so a payload that is not a whole
+                        // multiple of 4 bytes is still covered, for example cbData 6 gives
+                        // (6+3)/4 = 2 ints and cbData 4 one; only outdata[0] is used, so the key
+                        // state is the first 4 bytes of the payload.
+                        int nsiz = (st1.cbData + 3) / 4;
                         int[] outdata = new int[nsiz];
                         System.Runtime.InteropServices.Marshal.Copy(st1.lpData, outdata, 0, nsiz);
                         ProcEventLedState((int)st1.dwData, outdata[0]);
@@ -191,12 +191,13 @@ namespace SoftphoneGUI2
                     st2 = (COPYDATASTRUCT)System.Runtime.InteropServices.Marshal.PtrToStructure(lParam, typeof(COPYDATASTRUCT));
                     // Unlike the other branches this one accepts an empty payload, so
                     // ProcEventFlaxState can be called with an empty string and only the dwData
-                    // value.
+                    // value; an empty payload may come with a null pointer, so nothing is copied.
                     if (st2.cbData >= 0)
                     {
                         int ed = (int)st2.dwData;
                         byte[] flaxstr = new byte[st2.cbData];
-                        System.Runtime.InteropServices.Marshal.Copy(st2.lpData, flaxstr, 0, st2.cbData);
+                        if (st2.cbData > 0)
+                            System.Runtime.InteropServices.Marshal.Copy(st2.lpData, flaxstr, 0, st2.cbData);
                         // The payload is read as UTF-16, so cbData is expected to be even; an odd
                         // final byte does not form a whole character.
                         string flaxText = System.Text.Encoding.Unicode.GetString(flaxstr);

@@ -49,10 +49,14 @@ namespace SoftphoneGUI2 {
                     uint[] iParam = { iType, 0, 0, 0 };
                     // A BackgroundWorker throws if RunWorkerAsync is called while it is busy. The
                     // running job is cancelled and given a short pause to finish before the new
-                    // one starts.
+                    // one starts; IsBusy clears only when its completion has run on this thread,
+                    // so the dispatcher is let run it.
                     if (backgBlink.IsBusy) {
                         backgBlink.CancelAsync();
                         System.Threading.Thread.Sleep(TYPE_FLEXIBLEREQ_EVENT);
+                        while (backgBlink.IsBusy) {
+                            Dispatcher.CurrentDispatcher.Invoke(DispatcherPriority.Normal, new Action(delegate { }));
+                        }
                     }
                     backgBlink.RunWorkerAsync(iParam);
                 } else if (result.Length > 2 && result.Substring(0, 3) == LCD_CLEAR_LINE) {
@@ -149,6 +153,9 @@ namespace SoftphoneGUI2 {
                     if (backgBlink.IsBusy) {
                         backgBlink.CancelAsync();
                         System.Threading.Thread.Sleep(TYPE_FLEXIBLEREQ_EVENT);
+                        while (backgBlink.IsBusy) {
+                            Dispatcher.CurrentDispatcher.Invoke(DispatcherPriority.Normal, new Action(delegate { }));
+                        }
                     }
                     backgBlink.RunWorkerAsync(iParam);
                 } else if (expenderFlg) {

@@ -919,7 +919,7 @@ namespace SoftphoneGUI2
             try
             {
                 // A NUL character leaves the cell as it was, rather than blanking it.
-                if ((byte)tDigit == 0)
+                if (tDigit == '\0')
                 {
                     // Not treated
                     return;
