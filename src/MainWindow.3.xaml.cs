@@ -50,7 +50,7 @@ namespace SoftphoneGUI2 {
                     // A BackgroundWorker throws if RunWorkerAsync is called while it is busy. The
                     // running job is cancelled and given a short pause to finish before the new
                     // one starts; IsBusy clears only when its completion has run on this thread,
-                    // so the dispatcher is let run it.
+                    // so the dispatcher runs it first.
                     if (backgBlink.IsBusy) {
                         backgBlink.CancelAsync();
                         System.Threading.Thread.Sleep(TYPE_FLEXIBLEREQ_EVENT);
