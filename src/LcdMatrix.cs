@@ -108,7 +108,7 @@ namespace SoftphoneGUI2
         {
             if (kind == 0)
             {
-                mBaseObj.DssAllLable(no / MainWindow.LCD_INDEX_E1, no % MainWindow.LCD_INDEX_E1, label);
+                mBaseObj.DssAllLable(no / MainWindow.DSS_KEYS_PER_TAB, no % MainWindow.DSS_KEYS_PER_TAB, label);
             }
         }
 

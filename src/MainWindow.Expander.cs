@@ -318,12 +318,12 @@ namespace SoftphoneGUI2
 			if (File.Exists("v4.dbg") == true)
 			{
 				// The debug display starts at the next character of dbg_word and fills columns 0
-				// to LCD_INDEX_DATA2 with consecutive characters. The remaining columns up to 23
+				// to 15 with consecutive characters. The remaining columns up to 23
 				// are filled with spaces.
 				Char c = dbg_word[dbg_word_cnt];
 				for (int idx=0; idx<24; idx++)
 				{
-					if (idx <= LCD_INDEX_DATA2)
+					if (idx <= 15)
 					{
 						DisplayStrImage(c, idx, 5);
 						c++;
@@ -622,9 +622,9 @@ namespace SoftphoneGUI2
             
             if (MainWindow.NaviMode == 1)
             {
-                // Reads PBX_EVENT_RINGER_OFF characters starting at column 2 of the line. When no
+                // Reads the 22 characters from column 2 to the end of the line. When no
                 // word is recognised the slot is left as it was, but the count still advances.
-                int chackNo = mLangController.LcdChackWord(str.Substring(2, MainWindow.PBX_EVENT_RINGER_OFF));
+                int chackNo = mLangController.LcdChackWord(str.Substring(2, 22));
                 if (chackNo != -1)
                 {
                     NaviNo[NaviModeChackNo] = chackNo;

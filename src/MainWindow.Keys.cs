@@ -19,7 +19,7 @@ namespace SoftphoneGUI2
         /// Sends one event to the call-processing window as WM_COPYDATA: type travels in wParam,
         /// sData in dwData, and the optional block as lpData/cbData. Types 31 and 38 skip every
         /// gate. Every other type must pass the expander check and the key block, except an MGCP
-        /// ringer-off, which passes both, and MGCP event 46, which skips only the expander check.
+        /// cancel, which passes both, and MGCP event 46, which skips only the expander check.
         /// </summary>
         public void SendProcCom(int type, int sData, IntPtr sBlockPtr, uint sBlockLen)
         {
@@ -36,8 +36,8 @@ namespace SoftphoneGUI2
             case 38:
                 break;
 	        default:
-                // MGCP RingerOff is allowed
-                if ((type != TYPE_MGCP_EVENT) || (sData != PBX_EVENT_RINGER_OFF))
+                // MGCP Cancel is allowed
+                if ((type != TYPE_MGCP_EVENT) || (sData != PBX_EVENT_CANCEL))
                 {
                 	// MGCP_EVENT_RECIVE is allowed
                 	if ((type != TYPE_MGCP_EVENT) || (sData != 46)) {
@@ -412,7 +412,7 @@ namespace SoftphoneGUI2
                         SendProcCom(TYPE_KEYBOARD_EVENT, VK_KEY7_DOWN, IntPtr.Zero, 0);
                         break;
                     // Volume-up may step the expander mode when NaviMode is 1 or 2. In START state
-                    // it also sends the event for the selected line, PBX_EVENT_36 + cursor row.
+                    // it also sends the event for the selected line, PBX_EVENT_LINE0 + cursor row.
                     case VK_SKYPE_VOLUME_UP:
 			            if(NaviMode != 0) {
 			                if((NaviMode > 0) && (NaviMode < 0x03)) {
@@ -426,28 +426,28 @@ namespace SoftphoneGUI2
 			                ExpanderNoChackFlg = true;
 			                // With expander 0x04, type 33 data 5 is sent next and bit 0 of
 			                // mProcNotify is set. Every later SendProcCom then turns on the key
-			                // block. The break also skips the unmute event.
+			                // block. The break also skips the enter event.
 			                if(expenderNo == 0x04) {
-					            SendProcCom(TYPE_MGCP_EVENT, PBX_EVENT_36 + mLcdNavigation.GetCurPos(), IntPtr.Zero, 0);
+					            SendProcCom(TYPE_MGCP_EVENT, PBX_EVENT_LINE0 + mLcdNavigation.GetCurPos(), IntPtr.Zero, 0);
 					            ExpanderNoChackFlg = true;
 					            SendProcCom(33, 5, IntPtr.Zero, 0);
                                 mProcNotify |= 1;
                                 break;
 			                } else {
-						        SendProcCom(TYPE_MGCP_EVENT, PBX_EVENT_36 + mLcdNavigation.GetCurPos(), IntPtr.Zero, 0);
+						        SendProcCom(TYPE_MGCP_EVENT, PBX_EVENT_LINE0 + mLcdNavigation.GetCurPos(), IntPtr.Zero, 0);
 						        ExpanderNoChackFlg = true;
 			                }
                         }
-                        SendProcCom(TYPE_MGCP_EVENT, PBX_EVENT_UNMUTE, IntPtr.Zero, 0);
+                        SendProcCom(TYPE_MGCP_EVENT, PBX_EVENT_ENTER, IntPtr.Zero, 0);
                         break;
                     case VK_SKYPE_VOLUME_DOWN:
 			            // Volume-down steps the expander mode only for a positive NaviMode, then
-			            // always sends ringer-off. SendProcCom lets ringer-off through even when
+			            // always sends cancel. SendProcCom lets cancel through even when
 			            // keys are blocked.
 			            if(NaviMode > 0) {
 					        ExpanderModeDown();
 			            }
-                        SendProcCom(TYPE_MGCP_EVENT, PBX_EVENT_RINGER_OFF, IntPtr.Zero, 0);
+                        SendProcCom(TYPE_MGCP_EVENT, PBX_EVENT_CANCEL, IntPtr.Zero, 0);
                         break;
                     case VK_KEY_F0:
 	                    SoftKey0_Click(null, null);
@@ -498,7 +498,7 @@ namespace SoftphoneGUI2
 			        if(SetWaitTimer() == false) {
 				        return;
 			        }
-                    SendProcCom(TYPE_MGCP_EVENT, PBX_EVENT_20, IntPtr.Zero, 0);
+                    SendProcCom(TYPE_MGCP_EVENT, PBX_EVENT_CONF, IntPtr.Zero, 0);
                 }
                 else if (no == 25)
                 {
@@ -510,23 +510,23 @@ namespace SoftphoneGUI2
                     if (mLcdNavigation.GetNavState() == CNavState.CON_NAV.START)
                     {
                         int index = mLcdNavigation.GetCurPos();
-                        SendProcCom(TYPE_MGCP_EVENT, PBX_EVENT_36 + index, IntPtr.Zero, 0);
+                        SendProcCom(TYPE_MGCP_EVENT, PBX_EVENT_LINE0 + index, IntPtr.Zero, 0);
                     }
                     SendProcCom(TYPE_MGCP_EVENT, 25, IntPtr.Zero, 0);
                 }
-                else if (no == PBX_EVENT_ACK_TONE)
+                else if (no == PBX_EVENT_FWDDND)
                 {
 			        if(SetWaitTimer() == false) {
 				        return;
 			        }
-                    SendProcCom(TYPE_MGCP_EVENT, PBX_EVENT_ACK_TONE, IntPtr.Zero, 0);
+                    SendProcCom(TYPE_MGCP_EVENT, PBX_EVENT_FWDDND, IntPtr.Zero, 0);
                 }
-                else if (no == PBX_EVENT_INACTIVE)
+                else if (no == PBX_EVENT_AUTOANS)
                 {
 			        if(SetWaitTimer() == false) {
 				        return;
 			        }
-                    SendProcCom(TYPE_MGCP_EVENT, PBX_EVENT_INACTIVE, IntPtr.Zero, 0);
+                    SendProcCom(TYPE_MGCP_EVENT, PBX_EVENT_AUTOANS, IntPtr.Zero, 0);
                 }
                 else if (no == 18)
                 {
@@ -537,7 +537,7 @@ namespace SoftphoneGUI2
                         (SpPhoneObj.LedColor != ButtonSub.ELedColors.LED_INACTIVE) ||
 		                (mAppObj.ReturnAnimationFlg() != false) ||
 			            (mDialInputState != false)) {
-			                SendProcCom(TYPE_MGCP_EVENT, PBX_EVENT_18, IntPtr.Zero, 0);
+			                SendProcCom(TYPE_MGCP_EVENT, PBX_EVENT_PAUSE, IntPtr.Zero, 0);
 	                }
                 }
             }
@@ -573,7 +573,7 @@ namespace SoftphoneGUI2
                         if (mLcdNavigation.GetNavState() == CNavState.CON_NAV.START)
                         {
                             int index = mLcdNavigation.GetCurPos();
-                            SendProcCom(TYPE_MGCP_EVENT, PBX_EVENT_36 + index, IntPtr.Zero, 0);
+                            SendProcCom(TYPE_MGCP_EVENT, PBX_EVENT_LINE0 + index, IntPtr.Zero, 0);
                         }
 		                HookButtonLeftUp(null, null);
 		                Events_OptionClick((int)(PROCEVENTSOPTIONTABLE_ROW.HOOK));
@@ -586,7 +586,7 @@ namespace SoftphoneGUI2
 			        if(SetWaitTimer() == false) {
 				        return;
 			        }
-                    SendProcCom(TYPE_MGCP_EVENT, LCD_INDEX_DATA2, IntPtr.Zero, 0);
+                    SendProcCom(TYPE_MGCP_EVENT, PBX_EVENT_MESSAGE, IntPtr.Zero, 0);
                     return;
                 }
                 if (sender.Equals(this.FlashRecallButton))
@@ -594,7 +594,7 @@ namespace SoftphoneGUI2
 			        if(SetWaitTimer() == false) {
 				        return;
 			        }
-                    SendProcCom(TYPE_MGCP_EVENT, PBX_EVENT_24, IntPtr.Zero, 0);
+                    SendProcCom(TYPE_MGCP_EVENT, PBX_EVENT_FLASHRECALL, IntPtr.Zero, 0);
                     return;
                 }
                 if (sender.Equals(this.RedialButton))
@@ -602,7 +602,7 @@ namespace SoftphoneGUI2
 			        if(SetWaitTimer() == false) {
 				        return;
 			        }
-                    SendProcCom(TYPE_MGCP_EVENT, LCD_INDEX_E3, IntPtr.Zero, 0);
+                    SendProcCom(TYPE_MGCP_EVENT, PBX_EVENT_REDIAL, IntPtr.Zero, 0);
                     return;
                 }
                 if (sender.Equals(this.HoldButton))
@@ -610,7 +610,7 @@ namespace SoftphoneGUI2
 			        if(SetWaitTimer() == false) {
 				        return;
 			        }
-                    SendProcCom(TYPE_MGCP_EVENT, LCD_INDEX_E1, IntPtr.Zero, 0);
+                    SendProcCom(TYPE_MGCP_EVENT, PBX_EVENT_HOLD, IntPtr.Zero, 0);
                     return;
                 }
                 if (sender.Equals(this.TransferButton))
@@ -618,7 +618,7 @@ namespace SoftphoneGUI2
 			        if(SetWaitTimer() == false) {
 				        return;
 			        }
-                    SendProcCom(TYPE_MGCP_EVENT, PBX_EVENT_13, IntPtr.Zero, 0);
+                    SendProcCom(TYPE_MGCP_EVENT, PBX_EVENT_TRANSFER, IntPtr.Zero, 0);
                     return;
                 }
             }
@@ -1051,7 +1051,7 @@ namespace SoftphoneGUI2
             {
                 return;
             }
-            SendProcCom(TYPE_MGCP_EVENT, LCD_INDEX_E3, IntPtr.Zero, 0);
+            SendProcCom(TYPE_MGCP_EVENT, PBX_EVENT_REDIAL, IntPtr.Zero, 0);
         }
         #endregion
         #region Transferボタン 420,730
@@ -1061,7 +1061,7 @@ namespace SoftphoneGUI2
             {
                 return;
             }
-            SendProcCom(TYPE_MGCP_EVENT, PBX_EVENT_13, IntPtr.Zero, 0);
+            SendProcCom(TYPE_MGCP_EVENT, PBX_EVENT_TRANSFER, IntPtr.Zero, 0);
         }
         #endregion
         #region FlashRecallボタン 270,780
@@ -1071,7 +1071,7 @@ namespace SoftphoneGUI2
             {
                 return;
             }
-            SendProcCom(TYPE_MGCP_EVENT, PBX_EVENT_24, IntPtr.Zero, 0);
+            SendProcCom(TYPE_MGCP_EVENT, PBX_EVENT_FLASHRECALL, IntPtr.Zero, 0);
         }
         #endregion
         #region Holdボタン 430,780
@@ -1081,7 +1081,7 @@ namespace SoftphoneGUI2
             {
                 return;
             }
-            SendProcCom(TYPE_MGCP_EVENT, LCD_INDEX_E1, IntPtr.Zero, 0);
+            SendProcCom(TYPE_MGCP_EVENT, PBX_EVENT_HOLD, IntPtr.Zero, 0);
         }
         #endregion
         #region VolumeDownボタン 100,620
@@ -1122,7 +1122,7 @@ namespace SoftphoneGUI2
             {
                 return;
             }
-            SendProcCom(TYPE_MGCP_EVENT, PBX_EVENT_20, IntPtr.Zero, 0);
+            SendProcCom(TYPE_MGCP_EVENT, PBX_EVENT_CONF, IntPtr.Zero, 0);
         }
         #endregion
         #region FwdDndボタン 400,606
@@ -1132,7 +1132,7 @@ namespace SoftphoneGUI2
             {
                 return;
             }
-            SendProcCom(TYPE_MGCP_EVENT, PBX_EVENT_ACK_TONE, IntPtr.Zero, 0);
+            SendProcCom(TYPE_MGCP_EVENT, PBX_EVENT_FWDDND, IntPtr.Zero, 0);
         }
         #endregion
 

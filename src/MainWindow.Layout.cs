@@ -405,21 +405,21 @@ namespace SoftphoneGUI2
         public const int PBX_EVENT_9 = (int)MGCPKEYCLICKTABLE_ROW.DIAL9;
         public const int PBX_EVENT_ASTERISK = (int)MGCPKEYCLICKTABLE_ROW.DIALAST;
         public const int PBX_EVENT_POUND = (int)MGCPKEYCLICKTABLE_ROW.DIALHASH;
-        public const int LCD_INDEX_E1 = (int)MGCPKEYCLICKTABLE_ROW.HOLD;        // DSSタブ1つのキー数も兼ねる
-        public const int PBX_EVENT_13 = (int)MGCPKEYCLICKTABLE_ROW.TRANSFER;
-        public const int LCD_INDEX_E3 = (int)MGCPKEYCLICKTABLE_ROW.REDIAL;
-        public const int LCD_INDEX_DATA2 = (int)MGCPKEYCLICKTABLE_ROW.MESSAGE;
-        public const int PBX_EVENT_INACTIVE = (int)MGCPKEYCLICKTABLE_ROW.AUTOANS;
-        public const int PBX_EVENT_18 = (int)MGCPKEYCLICKTABLE_ROW.PAUSE;
-        public const int PBX_EVENT_ACK_TONE = (int)MGCPKEYCLICKTABLE_ROW.FWDDND;
-        public const int PBX_EVENT_20 = (int)MGCPKEYCLICKTABLE_ROW.CONF;
-        public const int PBX_EVENT_UNMUTE = (int)MGCPKEYCLICKTABLE_ROW.ENTER;
-        public const int PBX_EVENT_RINGER_OFF = (int)MGCPKEYCLICKTABLE_ROW.CANCEL;
-        public const int PBX_EVENT_MGCPTONE = (int)MGCPKEYCLICKTABLE_ROW.SPPHONE;
-        public const int PBX_EVENT_24 = (int)MGCPKEYCLICKTABLE_ROW.FLASHRECALL;
-        public const int PBX_EVENT_SP_OFF = (int)MGCPKEYCLICKTABLE_ROW.OPTIONS;
-        public const int PBX_EVENT_SP_ON_OFFHOOK = (int)MGCPKEYCLICKTABLE_ROW.DIALPASTE;
-        public const int PBX_EVENT_36 = (int)MGCPKEYCLICKTABLE_ROW.LINE0;
+        public const int PBX_EVENT_HOLD = (int)MGCPKEYCLICKTABLE_ROW.HOLD;
+        public const int PBX_EVENT_TRANSFER = (int)MGCPKEYCLICKTABLE_ROW.TRANSFER;
+        public const int PBX_EVENT_REDIAL = (int)MGCPKEYCLICKTABLE_ROW.REDIAL;
+        public const int PBX_EVENT_MESSAGE = (int)MGCPKEYCLICKTABLE_ROW.MESSAGE;
+        public const int PBX_EVENT_AUTOANS = (int)MGCPKEYCLICKTABLE_ROW.AUTOANS;
+        public const int PBX_EVENT_PAUSE = (int)MGCPKEYCLICKTABLE_ROW.PAUSE;
+        public const int PBX_EVENT_FWDDND = (int)MGCPKEYCLICKTABLE_ROW.FWDDND;
+        public const int PBX_EVENT_CONF = (int)MGCPKEYCLICKTABLE_ROW.CONF;
+        public const int PBX_EVENT_ENTER = (int)MGCPKEYCLICKTABLE_ROW.ENTER;
+        public const int PBX_EVENT_CANCEL = (int)MGCPKEYCLICKTABLE_ROW.CANCEL;
+        public const int PBX_EVENT_SPPHONE = (int)MGCPKEYCLICKTABLE_ROW.SPPHONE;
+        public const int PBX_EVENT_FLASHRECALL = (int)MGCPKEYCLICKTABLE_ROW.FLASHRECALL;
+        public const int PBX_EVENT_OPTIONS = (int)MGCPKEYCLICKTABLE_ROW.OPTIONS;
+        public const int PBX_EVENT_DIALPASTE = (int)MGCPKEYCLICKTABLE_ROW.DIALPASTE;
+        public const int PBX_EVENT_LINE0 = (int)MGCPKEYCLICKTABLE_ROW.LINE0;
 
         //キーコード (FKEYの値)
         public const int VK_KEY1_UP = (int)FKEY.UP;
@@ -458,6 +458,7 @@ namespace SoftphoneGUI2
         public const string LCD_DTM_STOP = "\u001bDT0";
 
         public const int GENERIC_BUFFER_SIZE_2 = 64;
+        public const int DSS_KEYS_PER_TAB = 12;
         public const string EXE_NAME = "\\SoftphoneGUI2.exe";
 
         //オプションイベント

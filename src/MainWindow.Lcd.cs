@@ -53,7 +53,7 @@ namespace SoftphoneGUI2 {
                     // so the dispatcher runs it first.
                     if (backgBlink.IsBusy) {
                         backgBlink.CancelAsync();
-                        System.Threading.Thread.Sleep(TYPE_FLEXIBLEREQ_EVENT);
+                        System.Threading.Thread.Sleep(13);
                         while (backgBlink.IsBusy) {
                             Dispatcher.CurrentDispatcher.Invoke(DispatcherPriority.Normal, new Action(delegate { }));
                         }
@@ -152,7 +152,7 @@ namespace SoftphoneGUI2 {
                     uint[] iParam = { iType, Col, Row, Size };
                     if (backgBlink.IsBusy) {
                         backgBlink.CancelAsync();
-                        System.Threading.Thread.Sleep(TYPE_FLEXIBLEREQ_EVENT);
+                        System.Threading.Thread.Sleep(13);
                         while (backgBlink.IsBusy) {
                             Dispatcher.CurrentDispatcher.Invoke(DispatcherPriority.Normal, new Action(delegate { }));
                         }
@@ -679,10 +679,10 @@ namespace SoftphoneGUI2 {
                     logging("WatchTimerTick: TYPE_WIND_EVENT");
                     mGUI2WindowEvent = 0;
                 }
-                // This count is never reset in the code shown. Once it passes TYPE_KEYBOARD_EVENT
+                // Only the engine's keep-alive answer (31) resets this count. Once it passes 11
                 // slow ticks, the window closes.
                 mKeepAliveRCount++;
-                if (mKeepAliveRCount > TYPE_KEYBOARD_EVENT) {
+                if (mKeepAliveRCount > 11) {
                     logging("WatchTimerTick: this.Close");
                     this.Close();
                 }
@@ -779,7 +779,7 @@ namespace SoftphoneGUI2 {
                     if (!SetWaitTimer()) {
                         break;
                     }
-                    SendProcCom(1, LCD_INDEX_E1, IntPtr.Zero, 0);
+                    SendProcCom(1, PBX_EVENT_HOLD, IntPtr.Zero, 0);
                     break;
                 case Key.Escape:
                     if (!SetWaitTimer()) {
@@ -812,7 +812,7 @@ namespace SoftphoneGUI2 {
                     Dictionary2Button_Click(null, null);
                     break;
                 case Key.A:
-                    EventsCommon_StatClick(PBX_EVENT_INACTIVE);
+                    EventsCommon_StatClick(PBX_EVENT_AUTOANS);
                     break;
                 case Key.I:
                     EventsCommon_StatClick(25);
@@ -822,7 +822,7 @@ namespace SoftphoneGUI2 {
                     EventsCommon_StatClick(18);
                     break;
                 case Key.D:
-                    EventsCommon_StatClick(PBX_EVENT_ACK_TONE);
+                    EventsCommon_StatClick(PBX_EVENT_FWDDND);
                     break;
                 case Key.C:
                     EventsCommon_StatClick(20);

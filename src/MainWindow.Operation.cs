@@ -38,7 +38,7 @@ namespace SoftphoneGUI2
             if(!SetWaitTimer())
                 return;
 
-            SendProcCom(1, PBX_EVENT_INACTIVE, IntPtr.Zero, 0);
+            SendProcCom(1, PBX_EVENT_AUTOANS, IntPtr.Zero, 0);
         }
         private void AutodialButtonLeftUp(object sender, MouseButtonEventArgs e)
         {
@@ -76,7 +76,7 @@ namespace SoftphoneGUI2
                 return;
             mProcNotify |= 1u;   //設定画面閉じる通知
 
-            SendProcCom(1, PBX_EVENT_SP_ON_OFFHOOK, IntPtr.Zero, 0);
+            SendProcCom(1, PBX_EVENT_DIALPASTE, IntPtr.Zero, 0);
         }
         private void OptionButtonLeftUp(object sender, MouseButtonEventArgs e)
         {
@@ -84,7 +84,7 @@ namespace SoftphoneGUI2
                 return;
             mProcNotify |= 1u;   //設定画面閉じる通知
 
-            SendProcCom(1, PBX_EVENT_SP_OFF, IntPtr.Zero, 0);
+            SendProcCom(1, PBX_EVENT_OPTIONS, IntPtr.Zero, 0);
         }
 
         /***********************/
@@ -115,8 +115,7 @@ namespace SoftphoneGUI2
         {
             try
             {
-                // TYPE_FLEXIBLEREQ_EVENT is used here as the sleep length in milliseconds.
-                Thread.Sleep(TYPE_FLEXIBLEREQ_EVENT);
+                Thread.Sleep(13);
                 // Setting the state back to WAIT reopens the gate for the next press.
                 sThreadState = ThreadState.WAIT;
                 logging("SetWaitTimer end");
@@ -217,7 +216,7 @@ namespace SoftphoneGUI2
 
             // The event goes to the engine on every release that gets this far, even when
             // mKeyBlock stops the local hook state from changing.
-            SendProcCom(1, PBX_EVENT_MGCPTONE, IntPtr.Zero, 0);
+            SendProcCom(1, PBX_EVENT_SPPHONE, IntPtr.Zero, 0);
             // While mKeyBlock is set, mHook stays as it is and only the "wait" image for the
             // current state is shown.
             if (mKeyBlock) //受話器アニメーション中も電話着信中もLogic全体のロック
@@ -515,11 +514,11 @@ if (!SetWaitTimer())
             try
             {
                 // no2 is the flat index across tabs. For example, tab 1 and key 3 give no2 = 3 +
-                // LCD_INDEX_E1. Tab 0 maps straight to no.
+                // DSS_KEYS_PER_TAB. Tab 0 maps straight to no.
                 int no2 = no;
 
                 if (tab > 0)
-                    no2 += (tab * LCD_INDEX_E1);
+                    no2 += (tab * DSS_KEYS_PER_TAB);
 
                 // This marks the entry as answered, so DssButton_Click stops asking for it.
                 DssRequestChkFlg[no2] = true;   //表示要求に対する回答を受けた証の為
@@ -566,8 +565,8 @@ if (!SetWaitTimer())
                 {
                     TextBlock tb = obj as TextBlock;
                     // This shows the key number as 1-based with two digits. For example, tab 0 and
-                    // no 0 show "01", and tab 1 and no 0 show LCD_INDEX_E1 + 1.
-                    tb.Text = String.Format("{0:00}", no + 1 + (tab * LCD_INDEX_E1));
+                    // no 0 show "01", and tab 1 and no 0 show DSS_KEYS_PER_TAB + 1.
+                    tb.Text = String.Format("{0:00}", no + 1 + (tab * DSS_KEYS_PER_TAB));
                 }
             }
             catch (Exception ex)

@@ -275,7 +275,7 @@ namespace SoftphoneGUI2
 
             // The upper bound is 4 * 12 - 1 = 47, so 48 keys are made, one for each LED image of
             // the 4 by 12 DSS grid. FlexibleObj must hold at least 48 entries.
-            for (i = 0; i <= (4 * 12 - 1); i++)
+            for (i = 0; i <= (4 * DSS_KEYS_PER_TAB - 1); i++)
             {
                 // オブジェクトの器を作る       / Make a vessel of the object
                 FlexibleObj[i]      = new ButtonSub(this);
