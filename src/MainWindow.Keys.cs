@@ -69,7 +69,7 @@ namespace SoftphoneGUI2
             // Setting data transmission semaphore
             mSendProcSem = true;
             // mask and val are both 1, so the test below checks only bit 0 of mProcNotify. The
-            // volume-up path sets that bit after it sends type 33, data 5.
+            // enter path sets that bit after it sends type 33, data 5.
             uint mask = 1;
             uint val = 1;
 
@@ -339,16 +339,16 @@ namespace SoftphoneGUI2
             }
             if (mIsEngineReady)
             {
-                // Maps key codes to events. VK_KEY1_UP moves the cursor up and VK_KEY2_UP moves it
+                // Maps key codes to events. FKEY.UP moves the cursor up and FKEY.DOWN moves it
                 // down; the wheel uses the same direction rules.
                 switch (key)
                 {
-                    case VK_KEY1_UP:
-                    case VK_KEY2_UP:	// GroupUp,Down
+                    case (int)FKEY.UP:
+                    case (int)FKEY.DOWN:	// GroupUp,Down
                         if (mLcdNavigation.GetNavState() == CNavState.CON_NAV.START)
 			            {
 				            index = mLcdNavigation.GetCurPos();
-				            if (key == VK_KEY2_UP) {
+				            if (key == (int)FKEY.DOWN) {
 					            index++;
 				            } else {
 					            index--;
@@ -371,7 +371,7 @@ namespace SoftphoneGUI2
                                 case 2:
 					                // Select State
 					                // Cursor display
-					                if (key == VK_KEY2_UP) {
+					                if (key == (int)FKEY.DOWN) {
 					                    index = mLcdNavigation.GetOffset();
 					                } else {
 					                    index = mLcdNavigation.GetOffset() + lineCount -1;
@@ -381,7 +381,7 @@ namespace SoftphoneGUI2
 					                SetLcdCursorPos(ref index);
 					                break;
                                 case 3:
-		                            if(key == VK_KEY2_UP) {
+		                            if(key == (int)FKEY.DOWN) {
 		                                SendProcCom(TYPE_MGCP_EVENT, 42, IntPtr.Zero, 0);
 		                            } else {
 		                                SendProcCom(TYPE_MGCP_EVENT, 41, IntPtr.Zero, 0);
@@ -393,7 +393,7 @@ namespace SoftphoneGUI2
                         {
 		                    // When navigation is not in the START state, up and down are sent
 		                    // straight to the call-processing side as 41 and 42.
-		                    if(key == VK_KEY2_UP){
+		                    if(key == (int)FKEY.DOWN){
 	                            SendProcCom(TYPE_MGCP_EVENT, 42, IntPtr.Zero, 0);
 		                    } else {
 	                            SendProcCom(TYPE_MGCP_EVENT, 41, IntPtr.Zero, 0);
@@ -401,19 +401,19 @@ namespace SoftphoneGUI2
 
                         }
                         break;
-                    case VK_SKYPE_MENU_RIGHT:
-                        // Both menu keys switch the expander to mode 0x02 before they forward the
+                    case (int)FKEY.RIGHT:
+                        // Right and left switch the expander to mode 0x02 before they forward the
                         // key-down.
                         ExpanderModeSet(0x02);
-                        SendProcCom(TYPE_KEYBOARD_EVENT, VK_KEY6_DOWN, IntPtr.Zero, 0);
+                        SendProcCom(TYPE_KEYBOARD_EVENT, (int)FKEY.RIGHT, IntPtr.Zero, 0);
                         break;
-                    case VK_SKYPE_MENU_LEFT:
+                    case (int)FKEY.LEFT:
                         ExpanderModeSet(0x02);
-                        SendProcCom(TYPE_KEYBOARD_EVENT, VK_KEY7_DOWN, IntPtr.Zero, 0);
+                        SendProcCom(TYPE_KEYBOARD_EVENT, (int)FKEY.LEFT, IntPtr.Zero, 0);
                         break;
-                    // Volume-up may step the expander mode when NaviMode is 1 or 2. In START state
+                    // Enter may step the expander mode when NaviMode is 1 or 2. In START state
                     // it also sends the event for the selected line, PBX_EVENT_LINE0 + cursor row.
-                    case VK_SKYPE_VOLUME_UP:
+                    case (int)FKEY.ENTER:
 			            if(NaviMode != 0) {
 			                if((NaviMode > 0) && (NaviMode < 0x03)) {
 					            ExpanderModeUp();
@@ -440,8 +440,8 @@ namespace SoftphoneGUI2
                         }
                         SendProcCom(TYPE_MGCP_EVENT, PBX_EVENT_ENTER, IntPtr.Zero, 0);
                         break;
-                    case VK_SKYPE_VOLUME_DOWN:
-			            // Volume-down steps the expander mode only for a positive NaviMode, then
+                    case (int)FKEY.CANCEL:
+			            // Cancel steps the expander mode only for a positive NaviMode, then
 			            // always sends cancel. SendProcCom lets cancel through even when
 			            // keys are blocked.
 			            if(NaviMode > 0) {
@@ -449,23 +449,22 @@ namespace SoftphoneGUI2
 			            }
                         SendProcCom(TYPE_MGCP_EVENT, PBX_EVENT_CANCEL, IntPtr.Zero, 0);
                         break;
-                    case VK_KEY_F0:
+                    case (int)FKEY.SOFTKEY_0:
 	                    SoftKey0_Click(null, null);
 	                    break;
-                    case VK_KEY_F1:
+                    case (int)FKEY.SOFTKEY_1:
 	                    SoftKey1_Click(null, null);
 	                    break;
-                    case VK_KEY_F2:
+                    case (int)FKEY.SOFTKEY_2:
 	                    SoftKey2_Click(null, null);
 	                    break;
-                    case VK_KEY_F3:
+                    case (int)FKEY.SOFTKEY_3:
 	                    SoftKey3_Click(null, null);
 	                    break;
-                    // 1834 and 1827 are the key codes this handler maps to '*' and '#'.
-                    case 1834:	// '*'
+                    case (int)FKEY.D_ASTERIX:	// '*'
                         SendProcCom(TYPE_MGCP_EVENT, PBX_EVENT_ASTERISK, IntPtr.Zero, 0);
                         break;
-                    case 1827:	// '#'
+                    case (int)FKEY.D_HASH:	// '#'
                         SendProcCom(TYPE_MGCP_EVENT, PBX_EVENT_POUND, IntPtr.Zero, 0);
                         break;
                 }
@@ -641,25 +640,25 @@ namespace SoftphoneGUI2
                     SendProcCom(TYPE_MGCP_EVENT, 46, IntPtr.Zero, 0);
                     break;
                 case (int)PROCEVENTSOPTIONTABLE_ROW.SCROLLUP:
-                    SendProcCom(TYPE_KEYBOARD_EVENT, VK_KEY1_DOWN, IntPtr.Zero, 0);
+                    SendProcCom(TYPE_KEYBOARD_EVENT, (int)FKEY.UP, IntPtr.Zero, 0);
                     break;
                 case (int)PROCEVENTSOPTIONTABLE_ROW.SCROLLDOWN:
-                    SendProcCom(TYPE_KEYBOARD_EVENT, VK_KEY2_DOWN, IntPtr.Zero, 0);
+                    SendProcCom(TYPE_KEYBOARD_EVENT, (int)FKEY.DOWN, IntPtr.Zero, 0);
                     break;
                 case (int)PROCEVENTSOPTIONTABLE_ROW.ENTER:
-                    SendProcCom(TYPE_KEYBOARD_EVENT, VK_KEY3_DOWN, IntPtr.Zero, 0);
+                    SendProcCom(TYPE_KEYBOARD_EVENT, (int)FKEY.ENTER, IntPtr.Zero, 0);
                     break;
                 case (int)PROCEVENTSOPTIONTABLE_ROW.HOOK:
-                    SendProcCom(TYPE_KEYBOARD_EVENT, VK_KEY4_DOWN, IntPtr.Zero, 0);
+                    SendProcCom(TYPE_KEYBOARD_EVENT, (int)FKEY.OFF_HOOK, IntPtr.Zero, 0);
                     break;
                 case (int)PROCEVENTSOPTIONTABLE_ROW.CANCEL:
-                    SendProcCom(TYPE_KEYBOARD_EVENT, VK_KEY5_DOWN, IntPtr.Zero, 0);
+                    SendProcCom(TYPE_KEYBOARD_EVENT, (int)FKEY.CANCEL, IntPtr.Zero, 0);
                     break;
-                case (int)PROCEVENTSOPTIONTABLE_ROW.VKKEY6:
-                    SendProcCom(TYPE_KEYBOARD_EVENT, VK_KEY6_DOWN, IntPtr.Zero, 0);
+                case (int)PROCEVENTSOPTIONTABLE_ROW.RIGHT:
+                    SendProcCom(TYPE_KEYBOARD_EVENT, (int)FKEY.RIGHT, IntPtr.Zero, 0);
                     break;
-                case (int)PROCEVENTSOPTIONTABLE_ROW.VKKEY7:
-                    SendProcCom(TYPE_KEYBOARD_EVENT, VK_KEY7_DOWN, IntPtr.Zero, 0);
+                case (int)PROCEVENTSOPTIONTABLE_ROW.LEFT:
+                    SendProcCom(TYPE_KEYBOARD_EVENT, (int)FKEY.LEFT, IntPtr.Zero, 0);
                     break;
                 default:
                     break;

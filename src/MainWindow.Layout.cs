@@ -421,25 +421,6 @@ namespace SoftphoneGUI2
         public const int PBX_EVENT_DIALPASTE = (int)MGCPKEYCLICKTABLE_ROW.DIALPASTE;
         public const int PBX_EVENT_LINE0 = (int)MGCPKEYCLICKTABLE_ROW.LINE0;
 
-        //キーコード (FKEYの値)
-        public const int VK_KEY1_UP = (int)FKEY.UP;
-        public const int VK_KEY1_DOWN = (int)FKEY.UP;
-        public const int VK_KEY2_UP = (int)FKEY.DOWN;
-        public const int VK_KEY2_DOWN = (int)FKEY.DOWN;
-        public const int VK_KEY3_DOWN = (int)FKEY.ENTER;
-        public const int VK_KEY4_DOWN = (int)FKEY.OFF_HOOK;
-        public const int VK_KEY5_DOWN = (int)FKEY.CANCEL;
-        public const int VK_KEY6_DOWN = (int)FKEY.RIGHT;
-        public const int VK_KEY7_DOWN = (int)FKEY.LEFT;
-        public const int VK_SKYPE_VOLUME_UP = (int)FKEY.ENTER;
-        public const int VK_SKYPE_VOLUME_DOWN = (int)FKEY.CANCEL;
-        public const int VK_SKYPE_MENU_RIGHT = (int)FKEY.RIGHT;
-        public const int VK_SKYPE_MENU_LEFT = (int)FKEY.LEFT;
-        public const int VK_KEY_F0 = (int)FKEY.SOFTKEY_0;
-        public const int VK_KEY_F1 = (int)FKEY.SOFTKEY_1;
-        public const int VK_KEY_F2 = (int)FKEY.SOFTKEY_2;
-        public const int VK_KEY_F3 = (int)FKEY.SOFTKEY_3;
-
         //LCDコマンド (ESC + 文字列)
         public const string LCD_CLEAR_SCREEN = "\u001bCS";
         public const string LCD_CLEAR_LINE = "\u001bCL";
@@ -470,8 +451,8 @@ namespace SoftphoneGUI2
             ENTER,
             HOOK,
             CANCEL,
-            VKKEY6,
-            VKKEY7,
+            RIGHT,
+            LEFT,
         };
 
         //Static Variables

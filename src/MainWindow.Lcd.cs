@@ -785,7 +785,7 @@ namespace SoftphoneGUI2 {
                     if (!SetWaitTimer()) {
                         break;
                     }
-                    EventsCommon_NavClick_Key(0xB0A);//Home
+                    EventsCommon_NavClick_Key((int)FKEY.CANCEL);//Home
                     break;
                 case Key.Return:
                     if (!SetWaitTimer()) {
@@ -796,7 +796,7 @@ namespace SoftphoneGUI2 {
                     if (SoftKeyShortCutRock[3]) {
                         break;
                     }
-                    EventsCommon_NavClick_Key(0xB09);//Menu
+                    EventsCommon_NavClick_Key((int)FKEY.ENTER);//Menu
                     break;
 
                 case Key.Space:
@@ -889,10 +889,10 @@ namespace SoftphoneGUI2 {
             }
             switch (keycode) {
                 case Key.Up:
-                    EventsCommon_NavClick_Key(0Xb03);
+                    EventsCommon_NavClick_Key((int)FKEY.UP);
                     return true;
                 case Key.Down:
-                    EventsCommon_NavClick_Key(0Xb04);
+                    EventsCommon_NavClick_Key((int)FKEY.DOWN);
                     return true;
                 case Key.Left:
                     return true;
@@ -908,19 +908,19 @@ namespace SoftphoneGUI2 {
                     if (TopFlg) {
                         return true;
                     }
-                    EventsCommon_NavClick_Key(0xD00);//Main
+                    EventsCommon_NavClick_Key((int)FKEY.SOFTKEY_0);//Main
                     return true;
                 case Key.F2:
                     if (SoftKeyShortCutRock[1]) {
                         return true;
                     }
-                    EventsCommon_NavClick_Key(0xD01);//Search
+                    EventsCommon_NavClick_Key((int)FKEY.SOFTKEY_1);//Search
                     return true;
                 case Key.F3:
                     if (SoftKeyShortCutRock[2]) {
                         return true;
                     }
-                    EventsCommon_NavClick_Key(0xD02);//Menu
+                    EventsCommon_NavClick_Key((int)FKEY.SOFTKEY_2);//Menu
                     return true;
                 case Key.F4:
                     // Alt+F4 goes through the terminate check and the option path instead of the
@@ -937,14 +937,14 @@ namespace SoftphoneGUI2 {
                         if (SoftKeyShortCutRock[3]) {
                             return true;
                         }
-                        EventsCommon_NavClick_Key(0xD03);//End
+                        EventsCommon_NavClick_Key((int)FKEY.SOFTKEY_3);//End
                     }
                     return true;
                 case Key.F5:
-                    EventsCommon_NavClick_Key(0x72A);//2nd_Soft1
+                    EventsCommon_NavClick_Key((int)FKEY.D_ASTERIX);//2nd_Soft1
                     return true;
                 case Key.F6:
-                    EventsCommon_NavClick_Key(0x723);//Call2
+                    EventsCommon_NavClick_Key((int)FKEY.D_HASH);//Call2
                     return true;
                 case Key.V:
                     if (mCtrlFlg) {
