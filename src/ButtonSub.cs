@@ -214,7 +214,7 @@ namespace SoftphoneGUI2
             // the first four and stays dark for the last four. For example, BLINK_30SINT gives
             // 0.25 s × 8 = 2 s per frame, 30 frames a minute. Each button keeps its own counter,
             // so other blinking buttons don't advance its frame.
-            if (this.mCurrentSpeed == 1 | this.mCurrentSpeed == 3)
+            if (this.mCurrentSpeed == (int)EBlinkCategory.BLINK_30SINT | this.mCurrentSpeed == (int)EBlinkCategory.BLINK_60SINT)
             {
                 counter = (counter + 1) % 8;
                 if (counter < 4)

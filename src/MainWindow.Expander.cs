@@ -306,8 +306,8 @@ namespace SoftphoneGUI2
 			if (TerminatProc() == true)	return;
 			// Bit 0 of mProcNotify is set before sending, as in the other handlers that expect the
 			// process to reply.
-			mProcNotify |= 0x1;
-			SendProcCom(1, 46, IntPtr.Zero, 0);
+			mProcNotify |= (uint)PROC_NOTIFY.KEY_BLOCK;
+			SendProcCom(TYPE_MGCP_EVENT, (int)MGCPKEYCLICKTABLE_ROW.CLOSE, IntPtr.Zero, 0);
         }
 
         private void ChangeWndModeClick(object sender, RoutedEventArgs e)
@@ -348,7 +348,7 @@ namespace SoftphoneGUI2
 					mDssWinObj.BefViewFlg = true;
 				}
 				mDssWinObj.ListViewVisible(true);
-				SendProcCom(1, 48, IntPtr.Zero, 0);
+				SendProcCom(TYPE_MGCP_EVENT, (int)MGCPKEYCLICKTABLE_ROW.LAYOUT, IntPtr.Zero, 0);
 			}
         }
 
@@ -360,7 +360,7 @@ namespace SoftphoneGUI2
 				mDssWinObj.BefViewFlg = true;
 			}
 			mDssWinObj.ListViewVisible(true);
-			SendProcCom(1, 47, IntPtr.Zero, 0);
+			SendProcCom(TYPE_MGCP_EVENT, (int)MGCPKEYCLICKTABLE_ROW.MINIMIZE, IntPtr.Zero, 0);
         }
 
         private void ExpanderDown(object sender, RoutedEventArgs e)
@@ -391,7 +391,7 @@ namespace SoftphoneGUI2
 					{
                         // For example, No = 1 gives mIncomingReturnCnt = 3.
                         mIncomingReturnCnt = 4 - No;
-                        mProcNotify |= 0x1;
+                        mProcNotify |= (uint)PROC_NOTIFY.KEY_BLOCK;
 		    	        SendProcCom(36, No, IntPtr.Zero, 0);
 						mLcdReturnFlg = true;
 					}
@@ -399,7 +399,7 @@ namespace SoftphoneGUI2
 					{
                         mIncomingReturnCnt = 0;
 						// The command data for tab No is 36 + No, so No = 2 sends 38.
-						SendProcCom(1, 36 + No, IntPtr.Zero, 0);
+						SendProcCom(TYPE_MGCP_EVENT, PBX_EVENT_LINE0 + No, IntPtr.Zero, 0);
 						ExpanderNoChackFlg = true;
 						mLcdReturnFlg = true;
 						HookButtonLeftUp(null, null);
@@ -471,7 +471,7 @@ namespace SoftphoneGUI2
         public void DSSEditClick(int SelectDssNo)
         {
 			if (!SetWaitTimer())	return;
-			mProcNotify |= 0x1;
+			mProcNotify |= (uint)PROC_NOTIFY.KEY_BLOCK;
 			SendProcCom(TYPE_FLEXIBLEEDIT_EVENT, SelectDssNo, IntPtr.Zero, 0);
         }
 
@@ -482,7 +482,7 @@ namespace SoftphoneGUI2
         public void DSSDelClick(int SelectDssNo)
         {
 			if (!SetWaitTimer())	return;
-			mProcNotify |= 0x1;
+			mProcNotify |= (uint)PROC_NOTIFY.KEY_BLOCK;
 			SendProcCom(TYPE_FLEXIBLEDEL_EVENT, SelectDssNo, IntPtr.Zero, 0);
         }
 
@@ -737,22 +737,22 @@ namespace SoftphoneGUI2
 				switch (expenderNo)
 				{
 					case 1:
-						SendProcCom(34, 0, IntPtr.Zero, 0);
+						SendProcCom(34, (int)NAVI_OPEM_EVENT.PROCCOM_NAVI_PER, IntPtr.Zero, 0);
 						break;
 					case 2:
-						SendProcCom(34, 1, IntPtr.Zero, 0);
+						SendProcCom(34, (int)NAVI_OPEM_EVENT.PROCCOM_NAVI_SYS, IntPtr.Zero, 0);
 						break;
 					case 3:
-						SendProcCom(34, 2, IntPtr.Zero, 0);
+						SendProcCom(34, (int)NAVI_OPEM_EVENT.PROCCOM_NAVI_EXT, IntPtr.Zero, 0);
 						break;
 					case 4:
-						SendProcCom(34, 3, IntPtr.Zero, 0);
+						SendProcCom(34, (int)NAVI_OPEM_EVENT.PROCCOM_NAVI_IN, IntPtr.Zero, 0);
 						break;
 					case 5:
-						SendProcCom(34, 4, IntPtr.Zero, 0);
+						SendProcCom(34, (int)NAVI_OPEM_EVENT.PROCCOM_NAVI_OUT, IntPtr.Zero, 0);
 						break;
 				}
-			    mProcNotify |= 0x1;
+			    mProcNotify |= (uint)PROC_NOTIFY.KEY_BLOCK;
 				mLcdReturnFlg = true;
             }
 			// The stack and log counters are reset whether or not a close command was sent.

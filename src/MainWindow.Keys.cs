@@ -40,7 +40,7 @@ namespace SoftphoneGUI2
                 if ((type != TYPE_MGCP_EVENT) || (sData != PBX_EVENT_CANCEL))
                 {
                 	// MGCP_EVENT_RECIVE is allowed
-                	if ((type != TYPE_MGCP_EVENT) || (sData != 46)) {
+                	if ((type != TYPE_MGCP_EVENT) || (sData != (int)MGCPKEYCLICKTABLE_ROW.CLOSE)) {
                 		if (!ExpanderChack(true)) {
                 			return;
                 		}
@@ -68,15 +68,10 @@ namespace SoftphoneGUI2
             }
             // Setting data transmission semaphore
             mSendProcSem = true;
-            // mask and val are both 1, so the test below checks only bit 0 of mProcNotify. The
-            // enter path sets that bit after it sends type 33, data 5.
-            uint mask = 1;
-            uint val = 1;
-
-            // Once bit 0 is set, each later send sets mKeyBlock before sending. That send still
-            // goes out, but the next gated call beeps and returns. This method never clears
-            // mKeyBlock or bit 0.
-            if (val == (mProcNotify & mask))
+            // Once bit 0 (KEY_BLOCK) is set, each later send sets mKeyBlock before sending. That
+            // send still goes out, but the next gated call beeps and returns. This method never
+            // clears mKeyBlock or bit 0.
+            if ((mProcNotify & (uint)PROC_NOTIFY.KEY_BLOCK) != 0)
             {
                 mKeyBlock = true;
             }
@@ -196,11 +191,11 @@ namespace SoftphoneGUI2
                         case 3:
                             if (diff >= 0)
                             {
-		                        SendProcCom(TYPE_MGCP_EVENT, 42, IntPtr.Zero, 0);
+		                        SendProcCom(TYPE_MGCP_EVENT, (int)MGCPKEYCLICKTABLE_ROW.DOWN, IntPtr.Zero, 0);
                             }
                             else
                             {
-		                        SendProcCom(TYPE_MGCP_EVENT, 41, IntPtr.Zero, 0);
+		                        SendProcCom(TYPE_MGCP_EVENT, (int)MGCPKEYCLICKTABLE_ROW.UP, IntPtr.Zero, 0);
                             }
                             break;
                     }
@@ -278,7 +273,7 @@ namespace SoftphoneGUI2
                         // Mode 3 hands scrolling to the call-processing side: up sends 41 and down
                         // sends 42. The volume buttons send the same two codes.
                         case 3:
-	                        SendProcCom(TYPE_MGCP_EVENT, 41, IntPtr.Zero, 0);
+	                        SendProcCom(TYPE_MGCP_EVENT, (int)MGCPKEYCLICKTABLE_ROW.UP, IntPtr.Zero, 0);
                             break;
                     }
                 }
@@ -310,7 +305,7 @@ namespace SoftphoneGUI2
 				                SetLcdCursorPos(ref index);
                                 break;
                             case 3:
-	                            SendProcCom(TYPE_MGCP_EVENT, 42, IntPtr.Zero, 0);
+	                            SendProcCom(TYPE_MGCP_EVENT, (int)MGCPKEYCLICKTABLE_ROW.DOWN, IntPtr.Zero, 0);
                                 break;
                         }
                     }
@@ -382,9 +377,9 @@ namespace SoftphoneGUI2
 					                break;
                                 case 3:
 		                            if(key == (int)FKEY.DOWN) {
-		                                SendProcCom(TYPE_MGCP_EVENT, 42, IntPtr.Zero, 0);
+		                                SendProcCom(TYPE_MGCP_EVENT, (int)MGCPKEYCLICKTABLE_ROW.DOWN, IntPtr.Zero, 0);
 		                            } else {
-		                                SendProcCom(TYPE_MGCP_EVENT, 41, IntPtr.Zero, 0);
+		                                SendProcCom(TYPE_MGCP_EVENT, (int)MGCPKEYCLICKTABLE_ROW.UP, IntPtr.Zero, 0);
 		                            }
                                     break;
                             }
@@ -394,9 +389,9 @@ namespace SoftphoneGUI2
 		                    // When navigation is not in the START state, up and down are sent
 		                    // straight to the call-processing side as 41 and 42.
 		                    if(key == (int)FKEY.DOWN){
-	                            SendProcCom(TYPE_MGCP_EVENT, 42, IntPtr.Zero, 0);
+	                            SendProcCom(TYPE_MGCP_EVENT, (int)MGCPKEYCLICKTABLE_ROW.DOWN, IntPtr.Zero, 0);
 		                    } else {
-	                            SendProcCom(TYPE_MGCP_EVENT, 41, IntPtr.Zero, 0);
+	                            SendProcCom(TYPE_MGCP_EVENT, (int)MGCPKEYCLICKTABLE_ROW.UP, IntPtr.Zero, 0);
 		                    }
 
                         }
@@ -430,8 +425,8 @@ namespace SoftphoneGUI2
 			                if(expenderNo == 0x04) {
 					            SendProcCom(TYPE_MGCP_EVENT, PBX_EVENT_LINE0 + mLcdNavigation.GetCurPos(), IntPtr.Zero, 0);
 					            ExpanderNoChackFlg = true;
-					            SendProcCom(33, 5, IntPtr.Zero, 0);
-                                mProcNotify |= 1;
+					            SendProcCom(33, (int)NAVI_OPEM_EVENT.PROCCOM_NAVI_IN_MENU, IntPtr.Zero, 0);
+                                mProcNotify |= (uint)PROC_NOTIFY.KEY_BLOCK;
                                 break;
 			                } else {
 						        SendProcCom(TYPE_MGCP_EVENT, PBX_EVENT_LINE0 + mLcdNavigation.GetCurPos(), IntPtr.Zero, 0);
@@ -492,14 +487,14 @@ namespace SoftphoneGUI2
             }
             if (mIsEngineReady)
             {
-                if (no == 20)
+                if (no == PBX_EVENT_CONF)
                 {
 			        if(SetWaitTimer() == false) {
 				        return;
 			        }
                     SendProcCom(TYPE_MGCP_EVENT, PBX_EVENT_CONF, IntPtr.Zero, 0);
                 }
-                else if (no == 25)
+                else if (no == (int)MGCPKEYCLICKTABLE_ROW.INTERCOM)
                 {
 			        if(SetWaitTimer() == false) {
 				        return;
@@ -511,7 +506,7 @@ namespace SoftphoneGUI2
                         int index = mLcdNavigation.GetCurPos();
                         SendProcCom(TYPE_MGCP_EVENT, PBX_EVENT_LINE0 + index, IntPtr.Zero, 0);
                     }
-                    SendProcCom(TYPE_MGCP_EVENT, 25, IntPtr.Zero, 0);
+                    SendProcCom(TYPE_MGCP_EVENT, (int)MGCPKEYCLICKTABLE_ROW.INTERCOM, IntPtr.Zero, 0);
                 }
                 else if (no == PBX_EVENT_FWDDND)
                 {
@@ -527,7 +522,7 @@ namespace SoftphoneGUI2
 			        }
                     SendProcCom(TYPE_MGCP_EVENT, PBX_EVENT_AUTOANS, IntPtr.Zero, 0);
                 }
-                else if (no == 18)
+                else if (no == PBX_EVENT_PAUSE)
                 {
 	                // Number 18 is forwarded only if the handset is off-hook, the lamp is lit, an
 	                // animation is running or dial input is in progress. Otherwise it is silently
@@ -637,7 +632,7 @@ namespace SoftphoneGUI2
                 case (int)PROCEVENTSOPTIONTABLE_ROW.MIKEOFF:
                     // MIKEOFF sends MGCP event 46, which SendProcCom lets through without the
                     // expander check.
-                    SendProcCom(TYPE_MGCP_EVENT, 46, IntPtr.Zero, 0);
+                    SendProcCom(TYPE_MGCP_EVENT, (int)MGCPKEYCLICKTABLE_ROW.CLOSE, IntPtr.Zero, 0);
                     break;
                 case (int)PROCEVENTSOPTIONTABLE_ROW.SCROLLUP:
                     SendProcCom(TYPE_KEYBOARD_EVENT, (int)FKEY.UP, IntPtr.Zero, 0);
@@ -1094,7 +1089,7 @@ namespace SoftphoneGUI2
 
             // The volume buttons send the same codes as line navigation: down sends 42 and up
             // sends 41.
-            SendProcCom(TYPE_MGCP_EVENT, 42, IntPtr.Zero, 0);
+            SendProcCom(TYPE_MGCP_EVENT, (int)MGCPKEYCLICKTABLE_ROW.DOWN, IntPtr.Zero, 0);
             VolumeButtonImage.Source = VolumeDownObj.GetWaitImage();
         }
         #endregion
@@ -1109,7 +1104,7 @@ namespace SoftphoneGUI2
         private void VolumeUpButtonLeftUp(object sender, MouseButtonEventArgs e)
         {
 
-            SendProcCom(TYPE_MGCP_EVENT, 41, IntPtr.Zero, 0);
+            SendProcCom(TYPE_MGCP_EVENT, (int)MGCPKEYCLICKTABLE_ROW.UP, IntPtr.Zero, 0);
             VolumeButtonImage.Source = VolumeUpObj.GetWaitImage();
         }
         #endregion

@@ -334,7 +334,7 @@ namespace SoftphoneGUI2 {
                     if (iDataCount != 32) {
                         mLcdNavigation.SetDataCount(iDataCount);
                     }
-                    if (iNavState == 1) {               // Menu系画面
+                    if (iNavState == (int)CNavState.CON_NAV.START) {               // Menu系画面
                         // The line number and offset were stored minus 1, so adding 1 compares the
                         // raw byte against the space marker.
                         if (iLineNumber + 1 != 32) {
@@ -779,7 +779,7 @@ namespace SoftphoneGUI2 {
                     if (!SetWaitTimer()) {
                         break;
                     }
-                    SendProcCom(1, PBX_EVENT_HOLD, IntPtr.Zero, 0);
+                    SendProcCom(TYPE_MGCP_EVENT, PBX_EVENT_HOLD, IntPtr.Zero, 0);
                     break;
                 case Key.Escape:
                     if (!SetWaitTimer()) {
@@ -815,17 +815,17 @@ namespace SoftphoneGUI2 {
                     EventsCommon_StatClick(PBX_EVENT_AUTOANS);
                     break;
                 case Key.I:
-                    EventsCommon_StatClick(25);
+                    EventsCommon_StatClick((int)MGCPKEYCLICKTABLE_ROW.INTERCOM);
                     break;
                 case Key.P:
                 case Key.W:
-                    EventsCommon_StatClick(18);
+                    EventsCommon_StatClick(PBX_EVENT_PAUSE);
                     break;
                 case Key.D:
                     EventsCommon_StatClick(PBX_EVENT_FWDDND);
                     break;
                 case Key.C:
-                    EventsCommon_StatClick(20);
+                    EventsCommon_StatClick(PBX_EVENT_CONF);
                     break;
                 case Key.O:
                     OptionButtonLeftUp(null, null);
@@ -931,7 +931,7 @@ namespace SoftphoneGUI2 {
                             return true;
                         }
                         if (Events_OptionClick(0)) {
-                            mProcNotify |= 1;
+                            mProcNotify |= (uint)PROC_NOTIFY.KEY_BLOCK;
                         }
                     } else {
                         if (SoftKeyShortCutRock[3]) {
@@ -949,11 +949,11 @@ namespace SoftphoneGUI2 {
                 case Key.V:
                     if (mCtrlFlg) {
                         if (Events_OptionClick(2)) {
-                            mProcNotify |= 1;
+                            mProcNotify |= (uint)PROC_NOTIFY.KEY_BLOCK;
                         }
                     } else {
                         if (Events_OptionClick(3)) {
-                            mProcNotify |= 1;
+                            mProcNotify |= (uint)PROC_NOTIFY.KEY_BLOCK;
                         }
                     }
                     return true;

@@ -28,7 +28,7 @@ namespace SoftphoneGUI2
             // When idle, the press does nothing.
             if (mHook || (SpPhoneObj.LedColor != ButtonSub.ELedColors.LED_INACTIVE) || mAppObj.ReturnAnimationFlg() || mDialInputState)
             {
-                SendProcCom(1, 18, IntPtr.Zero, 0);
+                SendProcCom(TYPE_MGCP_EVENT, PBX_EVENT_PAUSE, IntPtr.Zero, 0);
             }
         }
         private void AutoansButtonLeftUp(object sender, MouseButtonEventArgs e)
@@ -38,7 +38,7 @@ namespace SoftphoneGUI2
             if(!SetWaitTimer())
                 return;
 
-            SendProcCom(1, PBX_EVENT_AUTOANS, IntPtr.Zero, 0);
+            SendProcCom(TYPE_MGCP_EVENT, PBX_EVENT_AUTOANS, IntPtr.Zero, 0);
         }
         private void AutodialButtonLeftUp(object sender, MouseButtonEventArgs e)
         {
@@ -52,13 +52,13 @@ namespace SoftphoneGUI2
         {
             if(!SetWaitTimer())
                 return;
-            SendProcCom(1, 25, IntPtr.Zero, 0);
+            SendProcCom(TYPE_MGCP_EVENT, (int)MGCPKEYCLICKTABLE_ROW.INTERCOM, IntPtr.Zero, 0);
         }
         private void MessageButtonLeftUp(object sender, MouseButtonEventArgs e)
         {
             if(!SetWaitTimer())
                 return;
-            SendProcCom(1, 15, IntPtr.Zero, 0);
+            SendProcCom(TYPE_MGCP_EVENT, PBX_EVENT_MESSAGE, IntPtr.Zero, 0);
         }
         private void RecordButtonLeftUp(object sender, MouseButtonEventArgs e)
         {
@@ -66,25 +66,25 @@ namespace SoftphoneGUI2
                 return;
             // Bit 0 of mProcNotify asks for the settings screen to close. It is OR-ed in so any
             // other pending bits are kept.
-            mProcNotify |= 1u;   //設定画面閉じる通知
+            mProcNotify |= (uint)PROC_NOTIFY.KEY_BLOCK;   //設定画面閉じる通知
 
-            SendProcCom(1, 30, IntPtr.Zero, 0);
+            SendProcCom(TYPE_MGCP_EVENT, (int)MGCPKEYCLICKTABLE_ROW.RECORD, IntPtr.Zero, 0);
         }
         private void DialPasteButtonLeftUp(object sender, MouseButtonEventArgs e)
         {
             if (!SetWaitTimer())
                 return;
-            mProcNotify |= 1u;   //設定画面閉じる通知
+            mProcNotify |= (uint)PROC_NOTIFY.KEY_BLOCK;   //設定画面閉じる通知
 
-            SendProcCom(1, PBX_EVENT_DIALPASTE, IntPtr.Zero, 0);
+            SendProcCom(TYPE_MGCP_EVENT, PBX_EVENT_DIALPASTE, IntPtr.Zero, 0);
         }
         private void OptionButtonLeftUp(object sender, MouseButtonEventArgs e)
         {
             if (!SetWaitTimer())
                 return;
-            mProcNotify |= 1u;   //設定画面閉じる通知
+            mProcNotify |= (uint)PROC_NOTIFY.KEY_BLOCK;   //設定画面閉じる通知
 
-            SendProcCom(1, PBX_EVENT_OPTIONS, IntPtr.Zero, 0);
+            SendProcCom(TYPE_MGCP_EVENT, PBX_EVENT_OPTIONS, IntPtr.Zero, 0);
         }
 
         /***********************/
@@ -216,7 +216,7 @@ namespace SoftphoneGUI2
 
             // The event goes to the engine on every release that gets this far, even when
             // mKeyBlock stops the local hook state from changing.
-            SendProcCom(1, PBX_EVENT_SPPHONE, IntPtr.Zero, 0);
+            SendProcCom(TYPE_MGCP_EVENT, PBX_EVENT_SPPHONE, IntPtr.Zero, 0);
             // While mKeyBlock is set, mHook stays as it is and only the "wait" image for the
             // current state is shown.
             if (mKeyBlock) //受話器アニメーション中も電話着信中もLogic全体のロック
@@ -289,12 +289,12 @@ if (!SetWaitTimer())
                         // The second argument picks the screen: 0 personal, 1 system, 2 extension
                         // directory, 3 incoming log, 4 outgoing log. expenderNo holds the same
                         // screen plus one.
-                        SendProcCom(33, 0, IntPtr.Zero, 0);
+                        SendProcCom(33, (int)NAVI_OPEM_EVENT.PROCCOM_NAVI_PER, IntPtr.Zero, 0);
                         ExpanderModeSet(3);
                         BitmapImage Dictionary1ButtonSn = new BitmapImage(new Uri(@"images\14_Personal_Directory_tab_push.png", UriKind.Relative));
                         DictionaryButtonImage.Source = Dictionary1ButtonSn;
                         ExpanderControl();
-                        mProcNotify |= 1u;//設定画面閉じる通知
+                        mProcNotify |= (uint)PROC_NOTIFY.KEY_BLOCK;//設定画面閉じる通知
                         // This is set last, so the open screen blocks further tab presses until it
                         // is closed.
                         mLcdReturnFlg = true;
@@ -340,13 +340,13 @@ if (!SetWaitTimer())
 
                         ExpanderButton.Visibility = Visibility.Visible;
                         ExpanderButtonImage.Visibility = Visibility.Visible;
-                        SendProcCom(33, 1, IntPtr.Zero, 0);
+                        SendProcCom(33, (int)NAVI_OPEM_EVENT.PROCCOM_NAVI_SYS, IntPtr.Zero, 0);
                         ExpanderModeSet(3);
                         BitmapImage Dictionary1ButtonSn = new BitmapImage(new Uri(@"images\15_System_Directory_tab_push.png", UriKind.Relative));
                         DictionaryButtonImage.Source = Dictionary1ButtonSn;
 
                         ExpanderControl();
-                        mProcNotify |= 1u;//設定画面閉じる通知
+                        mProcNotify |= (uint)PROC_NOTIFY.KEY_BLOCK;//設定画面閉じる通知
                         mLcdReturnFlg = true;
                     }
                     else
@@ -388,13 +388,13 @@ if (!SetWaitTimer())
                         ExpanderButtonImage.Visibility = Visibility.Visible;
                         HideSoftKey();
                         ExpanderButtonDel();        //エクスパンダーボタン削除
-                        SendProcCom(33, 2, IntPtr.Zero, 0);
+                        SendProcCom(33, (int)NAVI_OPEM_EVENT.PROCCOM_NAVI_EXT, IntPtr.Zero, 0);
 
                         ExpanderModeSet(3);
                         BitmapImage Dictionary1ButtonSn = new BitmapImage(new Uri(@"images\16_Extension_Directory_tab_push.png", UriKind.Relative));
                         DictionaryButtonImage.Source = Dictionary1ButtonSn;
                         ExpanderControl();
-                        mProcNotify |= 1u;//設定画面閉じる通知
+                        mProcNotify |= (uint)PROC_NOTIFY.KEY_BLOCK;//設定画面閉じる通知
                         mLcdReturnFlg = true;
                     }
                     else
@@ -439,7 +439,7 @@ if (!SetWaitTimer())
                         ExpanderButtonImage.Visibility = Visibility.Visible;
                         HideSoftKey();
                         ExpanderButtonDel();        //エクスパンダーボタン削除
-                        SendProcCom(33, 3, IntPtr.Zero, 0);
+                        SendProcCom(33, (int)NAVI_OPEM_EVENT.PROCCOM_NAVI_IN, IntPtr.Zero, 0);
 
                         ExpanderModeSet(3);
                         BitmapImage Dictionary1ButtonSn = new BitmapImage(new Uri(@"images\17_Incoming_CallLog_tab_push.png", UriKind.Relative));
@@ -449,7 +449,7 @@ if (!SetWaitTimer())
                         
                         ExpanderControl();
 
-                        mProcNotify |= 1u;//設定画面閉じる通知
+                        mProcNotify |= (uint)PROC_NOTIFY.KEY_BLOCK;//設定画面閉じる通知
                         mLcdReturnFlg = true;
                     }
                     else
@@ -490,13 +490,13 @@ if (!SetWaitTimer())
                         ExpanderButtonImage.Visibility = Visibility.Visible;
                         HideSoftKey();
                         ExpanderButtonDel();        //エクスパンダーボタン削除
-                        SendProcCom(33, 4, IntPtr.Zero, 0);
+                        SendProcCom(33, (int)NAVI_OPEM_EVENT.PROCCOM_NAVI_OUT, IntPtr.Zero, 0);
 
                         ExpanderModeSet(3);
                         BitmapImage Dictionary1ButtonSn = new BitmapImage(new Uri(@"images\18_Outgoing_CallLog_tab_push.png", UriKind.Relative));
                         DictionaryButtonImage.Source = Dictionary1ButtonSn;
                         ExpanderControl();
-                        mProcNotify |= 1u;//設定画面閉じる通知
+                        mProcNotify |= (uint)PROC_NOTIFY.KEY_BLOCK;//設定画面閉じる通知
                         mLcdReturnFlg = true;
                     }
                     else
@@ -609,9 +609,9 @@ if (!SetWaitTimer())
             // plus the position. The soft-key event itself follows.
             if(mLcdNavigation.GetNavState() == CNavState.CON_NAV.START )
             {
-                SendProcCom(1, 36 + mLcdNavigation.GetCurPos(), IntPtr.Zero, 0);
+                SendProcCom(TYPE_MGCP_EVENT, PBX_EVENT_LINE0 + mLcdNavigation.GetCurPos(), IntPtr.Zero, 0);
             }
-            SendProcCom(1, 31, IntPtr.Zero, 0);
+            SendProcCom(TYPE_MGCP_EVENT, (int)MGCPKEYCLICKTABLE_ROW.SOFT0, IntPtr.Zero, 0);
         }
         private void SoftKey1_Click(object sender, RoutedEventArgs e)
         {
@@ -627,10 +627,10 @@ if (!SetWaitTimer())
             if(mLcdNavigation.GetNavState() == CNavState.CON_NAV.START )
             {
                 ExpanderNoChackFlg = true;              //エクスパンダー画面チャック結果OK
-                SendProcCom(1, 36 + mLcdNavigation.GetCurPos(), IntPtr.Zero, 0);
+                SendProcCom(TYPE_MGCP_EVENT, PBX_EVENT_LINE0 + mLcdNavigation.GetCurPos(), IntPtr.Zero, 0);
                 ExpanderNoChackFlg = true;              //エクスパンダー画面チャック結果OK
             }
-            SendProcCom(1, 32, IntPtr.Zero, 0);
+            SendProcCom(TYPE_MGCP_EVENT, (int)MGCPKEYCLICKTABLE_ROW.SOFT1, IntPtr.Zero, 0);
         }
         private void SoftKey2_Click(object sender, RoutedEventArgs e)
         {
@@ -640,9 +640,9 @@ if (!SetWaitTimer())
                 return;
             if(mLcdNavigation.GetNavState() == CNavState.CON_NAV.START )
             {
-                SendProcCom(1, 36 + mLcdNavigation.GetCurPos(), IntPtr.Zero, 0);
+                SendProcCom(TYPE_MGCP_EVENT, PBX_EVENT_LINE0 + mLcdNavigation.GetCurPos(), IntPtr.Zero, 0);
             }
-            SendProcCom(1, 33, IntPtr.Zero, 0);
+            SendProcCom(TYPE_MGCP_EVENT, (int)MGCPKEYCLICKTABLE_ROW.SOFT2, IntPtr.Zero, 0);
         }
         private void SoftKey3_Click(object sender, RoutedEventArgs e)
         {
@@ -685,20 +685,20 @@ if (!SetWaitTimer())
                 // event is skipped.
                 if (expenderNo == 4)
                 {
-                    SendProcCom(1, 36 + mLcdNavigation.GetCurPos(), IntPtr.Zero, 0);
+                    SendProcCom(TYPE_MGCP_EVENT, PBX_EVENT_LINE0 + mLcdNavigation.GetCurPos(), IntPtr.Zero, 0);
                     ExpanderNoChackFlg = true;              //エクスパンダー画面チャック結果OK
-                    mProcNotify |= 1u;//設定画面閉じる通知
-                    SendProcCom(33, 5, IntPtr.Zero, 0);
+                    mProcNotify |= (uint)PROC_NOTIFY.KEY_BLOCK;//設定画面閉じる通知
+                    SendProcCom(33, (int)NAVI_OPEM_EVENT.PROCCOM_NAVI_IN_MENU, IntPtr.Zero, 0);
                     mLcdReturnCntStartFlg = true;
                     return;
                 }
                 else
                 {
-                    SendProcCom(1, 36 + mLcdNavigation.GetCurPos(), IntPtr.Zero, 0);
+                    SendProcCom(TYPE_MGCP_EVENT, PBX_EVENT_LINE0 + mLcdNavigation.GetCurPos(), IntPtr.Zero, 0);
                     ExpanderNoChackFlg = true;              //エクスパンダー画面チャック結果OK
                 }
             }
-            SendProcCom(1, 34, IntPtr.Zero, 0);
+            SendProcCom(TYPE_MGCP_EVENT, (int)MGCPKEYCLICKTABLE_ROW.SOFT3, IntPtr.Zero, 0);
         }
         //引数は文字列,切りたい文字数
         private static String[] DataDiv(string str, int CutLen)
@@ -755,23 +755,23 @@ if (!SetWaitTimer())
             // and a return count of 6.
             if (expenderNo == 1 || expenderNo == 2 || expenderNo == 3)
             {
-                SendProcCom(1, 33, IntPtr.Zero, 0);
+                SendProcCom(TYPE_MGCP_EVENT, (int)MGCPKEYCLICKTABLE_ROW.SOFT2, IntPtr.Zero, 0);
                 return;
             }
             if (expenderNo == 5)
             {
-                SendProcCom(37, 2, IntPtr.Zero, 0);
+                SendProcCom(37, (int)NAVI_NEXT_PREV_EVENT.PROCCOM_NAVI_NEXT_OUT, IntPtr.Zero, 0);
                 return;
             }
             mLcdReturnCnt = 6;
-            SendProcCom(37, 0, IntPtr.Zero, 0);
+            SendProcCom(37, (int)NAVI_NEXT_PREV_EVENT.PROCCOM_NAVI_NEXT_IN, IntPtr.Zero, 0);
 
             // This blocks further paging until the new page has arrived and the flag is cleared.
             mLcdReturnFlg = true;       //二重操作防止用
             mLcdReturnCntStartFlg = true;
 
             mLcdDelDataCnt = 8;         //添付画像削除しきらないくらい減らせ
-            mProcNotify |= 1u;//設定画面閉じる通知
+            mProcNotify |= (uint)PROC_NOTIFY.KEY_BLOCK;//設定画面閉じる通知
         }
         private void Expander_Button_Prev(object sender, RoutedEventArgs e)
         {
@@ -785,21 +785,21 @@ if (!SetWaitTimer())
             ExpanderNoChackFlg = true;
             if (expenderNo == 1 || expenderNo == 2 || expenderNo == 3)
             {
-                SendProcCom(1, 34, IntPtr.Zero, 0);
+                SendProcCom(TYPE_MGCP_EVENT, (int)MGCPKEYCLICKTABLE_ROW.SOFT3, IntPtr.Zero, 0);
                 return;
             }
             if (expenderNo == 5)
             {
-                SendProcCom(37, 3, IntPtr.Zero, 0);
+                SendProcCom(37, (int)NAVI_NEXT_PREV_EVENT.PROCCOM_NAVI_PREV_OUT, IntPtr.Zero, 0);
                 return;
             }
             mLcdReturnCnt = 6;
-            SendProcCom(37, 1, IntPtr.Zero, 0);
+            SendProcCom(37, (int)NAVI_NEXT_PREV_EVENT.PROCCOM_NAVI_PREV_IN, IntPtr.Zero, 0);
 
             mLcdReturnFlg = true;       //二重操作防止用
             mLcdReturnCntStartFlg = true;
 
-            mProcNotify |= 1u;//設定画面閉じる通知
+            mProcNotify |= (uint)PROC_NOTIFY.KEY_BLOCK;//設定画面閉じる通知
         }
         /// <summary>
         /// メニューボタンの名称を設定

@@ -242,7 +242,7 @@ namespace SoftphoneGUI2
                 {
                     // Bit 0 of mProcNotify is cleared and key input is unblocked whenever this
                     // message arrives, before the payload is looked at.
-                    mProcNotify &= ~1u;
+                    mProcNotify &= ~(uint)PROC_NOTIFY.KEY_BLOCK;
                     mKeyBlock = false;
 
                     //ウインドウ表示中にタスクバーからアイコンを押したときの挙動
@@ -600,7 +600,7 @@ namespace SoftphoneGUI2
                             // For MW_ALT the animation is chosen from the state: zero stops it,
                             // below RON runs green, RON runs red-on after stopping the current
                             // one, and above RON runs red.
-                            if (state != 0)
+                            if (state != (int)LED_STATUS.OFF)
                             {
                                 if (state < (int)LED_STATUS.RON)
                                 {
@@ -786,7 +786,7 @@ namespace SoftphoneGUI2
                 // Incoming call
                 if (state == (int)LED_STATUS.G240INT || state == (int)LED_STATUS.R240INT || state == (int)LED_STATUS.G60SINT || state == (int)LED_STATUS.R60SINT || state == (int)LED_STATUS.G60INT || state == (int)LED_STATUS.R60INT)
                 {
-                    if (key == 0xE00)
+                    if (key == (int)FKEY.MW_ALT)
                     {
                         //着信タイミング
                         if (mKeyAnswerMode != 0 && mPhoneRing == false)
@@ -810,7 +810,7 @@ namespace SoftphoneGUI2
                 // incoming call.
                 if (state == (int)LED_STATUS.OFF || state == (int)LED_STATUS.RON)
                 {
-                    if (key == 0xE00)
+                    if (key == (int)FKEY.MW_ALT)
                     {
                         if (mKeyAnswerMode != 0 && mPhoneRing == true)
                         {
@@ -828,11 +828,11 @@ namespace SoftphoneGUI2
         {
             // Only keys 0xC00 to 0xC2F are line keys, giving indexes 0 to 47; for example 0xC05
             // gives 5, and any other key gives -1.
-            if (key < 0xC00 || key > 0xC2F)
+            if (key < (int)FKEY.LINEKEY_MIN || key > (int)FKEY.LINEKEY_MAX)
             {
                 return -1;
             }
-            return key - 0xC00;
+            return key - (int)FKEY.LINEKEY_MIN;
         }
 
         #endregion

@@ -398,7 +398,7 @@ namespace SoftphoneGUI2
 
             //ドライバへメインウィンドウのハンドルを送っている
             //UICallback関数にメインウィンドウのハンドルを送る役目 mhandle
-            SendProcCom(0, (int)mhandle, new IntPtr(0), 0);
+            SendProcCom((int)EV_INIT.WINDOW_HDL, (int)mhandle, IntPtr.Zero, 0);
 
             mKeepAliveSCount                = 0;
 
