@@ -160,7 +160,7 @@ namespace SoftphoneGUI2
             // Interval in 100 ns ticks: 10000000 = 1 s, 5000000 = 0.5 s, 2500000 = 0.25 s, 1250000
             // = 0.125 s. An unlisted category leaves 0.
             long d = 0;
-            switch ( (EBlinkCategory)in_targetSpeed ) {
+            switch (in_targetSpeed) {
                 case EBlinkCategory.BLINK_30INT:
                     d = 10000000;
                     break;
@@ -314,14 +314,14 @@ namespace SoftphoneGUI2
 
         private void SetFlexibleRedLed()
         {
-            BitmapImage imageGreen = new BitmapImage(new System.Uri("images\\45_DSSkey_01_LED_red.png", System.UriKind.Relative));
-            mImageSourceLed.Source = imageGreen;
+            BitmapImage imageRed = new BitmapImage(new System.Uri("images\\45_DSSkey_01_LED_red.png", System.UriKind.Relative));
+            mImageSourceLed.Source = imageRed;
         }
 
         private void SetFlexibleGrayLed()
         {
-            BitmapImage imageGreen = new BitmapImage(new System.Uri("images\\45_DSSkey_01_LED_gray.png", System.UriKind.Relative));
-            mImageSourceLed.Source = imageGreen;
+            BitmapImage imageGray = new BitmapImage(new System.Uri("images\\45_DSSkey_01_LED_gray.png", System.UriKind.Relative));
+            mImageSourceLed.Source = imageGray;
         }
 
         // SPPhone用画像切り替え

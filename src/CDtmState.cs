@@ -66,19 +66,17 @@ namespace SoftphoneGUI2
                     this.mTimeEnd = ParseDword(p1 + 15);
 
                     // Counting begins at the start time and Increment adds one per call.
-                    this.mTimeCurrent = (UInt32)(this.mTimeStart);
+                    this.mTimeCurrent = this.mTimeStart;
 
-                    byte one = 1;
                     // One-based values become zero-based. A zero byte wraps to UInt32.MaxValue.
-                    this.mPosRow = (UInt32)(*(p1 + 4)) - (UInt32)one;
+                    this.mPosRow = (UInt32)(*(p1 + 4)) - 1;
                     this.mPosColumn = (UInt32)(*(p1 + 5)) - 1;
                     this.mPosOffset = (UInt32)(*(p1 + 6)) - 1;
 
                     this.mInfoAction = (UInt32)(*(p1 + 8)) - 1;
                     this.mInfoFormat = (UInt32)(*(p1 + 7)) - 1;
 
-                    string tmpDtmString = Encoding.ASCII.GetString(inp);
-                    this.mDtmString = tmpDtmString.Substring(19);
+                    this.mDtmString = Encoding.ASCII.GetString(inp).Substring(19);
 
                 }
             }
@@ -102,11 +100,11 @@ namespace SoftphoneGUI2
             // Example: 3725 gives sec 5, min 2, hour 1, printed as "1:02'05".
             UInt32 temp = this.mTimeCurrent;
 
-            sec = (UInt32)(temp % 60);
+            sec = temp % 60;
             temp -= sec;
 
-            min = (UInt32)((temp % (60 * 60)) / 60);
-            hour = (UInt32)(temp / (60 * 60));
+            min = (temp % (60 * 60)) / 60;
+            hour = temp / (60 * 60);
 
             char[] tempChar = new char[255];
             IntPtr[] iArray = new IntPtr[3];
@@ -119,9 +117,8 @@ namespace SoftphoneGUI2
             Marshal.Copy(iArray, 0, buf, 3);
             vsprintf(tempChar, "%d:%02d'%02d", buf);
             Marshal.FreeCoTaskMem(buf);
-            string tempStr = new string(tempChar);
-            // tempStr.Length is always 255, the whole buffer including its padding.
-            MainWindow.CopyMemory(ref out_data, 0, ref tempChar, 0, tempStr.Length);
+            // The whole 255-character buffer is copied, its padding included.
+            MainWindow.CopyMemory(ref out_data, 0, ref tempChar, 0, tempChar.Length);
         }
 
         public void GetPositionalData(out UInt32 out_col, out UInt32 out_row, out UInt32 out_offset)
@@ -139,20 +136,19 @@ namespace SoftphoneGUI2
         private unsafe uint ParseDword(byte* inp)
         {
             byte* p1 = inp;
-            UInt32 mask = (UInt32)((byte)*(p1 - 1) & (byte)255);
+            UInt32 mask = *(p1 - 1);
             UInt32 data = 0;
             UInt32 x = 0;
 
             for (int i = 0; i < 4; i++)
             {
-                x = (UInt32)((byte)*(p1 + i) & (byte)255);
-                if ((mask & (byte)(1 << (3 - i))) != 0)
+                x = *(p1 + i);
+                if ((mask & (1u << (3 - i))) != 0)
                 {
                     x -= 1;
                 }
 
-                data += ((UInt32)x << 8 * (3 - i));
-                x = 0;
+                data += x << 8 * (3 - i);
             }
 
             return data;

@@ -131,10 +131,9 @@ namespace SoftphoneGUI2
             }
             if (mIsEngineReady)
             {
-                string tcName = "";
                 // Only a click on an Image cell of the character display moves the cursor; any
                 // other source falls through.
-                tcName = e.Source.GetType().ToString();
+                string tcName = e.Source.GetType().ToString();
                 if ((mLcdNavigation.GetNavState() == CNavState.CON_NAV.START) &&
                     (tcName.Equals("System.Windows.Controls.Image")))
                 {
@@ -144,9 +143,7 @@ namespace SoftphoneGUI2
 	                // row is index / 24. For example, tag "53" gives row 2. A tag that is not
 	                // numeric makes int.Parse throw, and nothing here catches it.
 	                int pageNo = int.Parse(tagNo);
-		            int line;
-
-		            line = pageNo / 24;
+		            int line = pageNo / 24;
 		            // Rows 5 and beyond are not selectable, nor is any row while expenderFlg is
 		            // set.
 		            if ((line >= 5) || (expenderFlg)){

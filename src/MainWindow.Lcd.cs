@@ -64,15 +64,11 @@ namespace SoftphoneGUI2 {
                     mLcdMatrix.Clear(result[3] - 1, true);
 
                 } else if (result.Length > 7 && result.Substring(0, 3) == LCD_PARTIAL_CLEARNESS) {
-                    uint iCol = 0;
-                    uint iRow = 0;
-                    uint iSize = 0;
+                    int iCol = result[5] - 1;
+                    int iRow = result[6] - 1;
+                    int iSize = result[7] - 1;
 
-                    iCol = (uint)result[5] - 1;
-                    iRow = (uint)result[6] - 1;
-                    iSize = (uint)result[7] - 1;
-
-                    mLcdMatrix.Clear((int)iCol, (int)iRow, (int)iSize, true);
+                    mLcdMatrix.Clear(iCol, iRow, iSize, true);
 
                 } else if (result.Length > 2 && result.Substring(0, 3) == LCD_KEY_UPDATEL) {
                     mDialInputState = true;
@@ -247,10 +243,9 @@ namespace SoftphoneGUI2 {
                             if (tmp_result.Replace(" ", "").Length == 0) {
                                 return;
                             }
-                            string str = tmp_result;
                             // The 8-character header is dropped before storing. The buttons are
                             // only rebuilt after five entries have been gathered.
-                            InLogData[InLogDataCnt] = str.Substring(8);
+                            InLogData[InLogDataCnt] = tmp_result.Substring(8);
                             InLogDataCnt++;
                             if (InLogDataCnt >= 5) {
                                 string[] logData = new string[5];
@@ -423,7 +418,7 @@ namespace SoftphoneGUI2 {
         /// </summary>
         private static void ProcEventLangState(char[] pdata, int langNo) {
             try {
-                string source = new string(pdata).Substring(0, pdata.Length);
+                string source = new string(pdata);
                 if (mLangController.Initialize(source)) {
                     logging("[INFO]ProcEventLangState");
                     mLangChange = true;
@@ -519,7 +514,7 @@ namespace SoftphoneGUI2 {
                 // 0x20 in byte 7 means no cursor change. Otherwise the menu cursor marker is
                 // redrawn at the current line.
                 if (buffer[7] != 0x20) {
-                    mLcdCursor = (int)buffer[7];
+                    mLcdCursor = buffer[7];
                     int iPos = mLcdNavigation.GetCurPos();
                     SetLcdCursorPos(ref iPos);
                 }

@@ -533,7 +533,7 @@ if (!SetWaitTimer())
                 if (obj is System.Windows.Controls.Button)
                 {
                     System.Windows.Controls.Button btn = obj as System.Windows.Controls.Button;
-                    object obj2 = btn.FindName(String.Format("DssTip{0}_{1}_1", tab, (int)no));
+                    object obj2 = btn.FindName(String.Format("DssTip{0}_{1}_1", tab, no));
                     if (obj2 is ToolTip)
                     {
                         ToolTip tp = obj2 as ToolTip;
@@ -711,8 +711,7 @@ if (!SetWaitTimer())
             // Input shorter than 9 characters gives null, not an empty array.
             if (str.Length < Start)
             {
-                DataArray = null;
-                return DataArray;
+                return null;
             }
 
             //配列確保

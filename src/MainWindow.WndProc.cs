@@ -146,8 +146,7 @@ namespace SoftphoneGUI2
                 if (wParam == (IntPtr)2)
                 {
                     //キー点灯状態通知
-                    COPYDATASTRUCT st1 = new COPYDATASTRUCT();
-                    st1 = (COPYDATASTRUCT)System.Runtime.InteropServices.Marshal.PtrToStructure(lParam, typeof(COPYDATASTRUCT));
+                    COPYDATASTRUCT st1 = (COPYDATASTRUCT)System.Runtime.InteropServices.Marshal.PtrToStructure(lParam, typeof(COPYDATASTRUCT));
                     if (st1.cbData > 0)
                     {
                         // The size is rounded up to whole ints so a payload that is not a whole
@@ -163,8 +162,7 @@ namespace SoftphoneGUI2
                 else if (wParam == (IntPtr)3)
                 {
                     //LCD表示状態通知
-                    COPYDATASTRUCT st2 = new COPYDATASTRUCT();
-                    st2 = (COPYDATASTRUCT)System.Runtime.InteropServices.Marshal.PtrToStructure(lParam, typeof(COPYDATASTRUCT));
+                    COPYDATASTRUCT st2 = (COPYDATASTRUCT)System.Runtime.InteropServices.Marshal.PtrToStructure(lParam, typeof(COPYDATASTRUCT));
                     if (st2.cbData > 0)
                     {
                         byte[] outdata = new byte[st2.cbData];
@@ -175,8 +173,7 @@ namespace SoftphoneGUI2
                 else if (wParam == (IntPtr)4)
                 {
                     //LCD2表示状態通知
-                    COPYDATASTRUCT st3 = new COPYDATASTRUCT();
-                    st3 = (COPYDATASTRUCT)System.Runtime.InteropServices.Marshal.PtrToStructure(lParam, typeof(COPYDATASTRUCT));
+                    COPYDATASTRUCT st3 = (COPYDATASTRUCT)System.Runtime.InteropServices.Marshal.PtrToStructure(lParam, typeof(COPYDATASTRUCT));
                     if (st3.cbData > 0)
                     {
                         byte[] outdata = new byte[st3.cbData];
@@ -187,8 +184,7 @@ namespace SoftphoneGUI2
                 else if (wParam == (IntPtr)10)
                 {
                     //Flaxマネージャ通知
-                    COPYDATASTRUCT st2 = new COPYDATASTRUCT();
-                    st2 = (COPYDATASTRUCT)System.Runtime.InteropServices.Marshal.PtrToStructure(lParam, typeof(COPYDATASTRUCT));
+                    COPYDATASTRUCT st2 = (COPYDATASTRUCT)System.Runtime.InteropServices.Marshal.PtrToStructure(lParam, typeof(COPYDATASTRUCT));
                     // Unlike the other branches this one accepts an empty payload, so
                     // ProcEventFlaxState can be called with an empty string and only the dwData
                     // value; an empty payload may come with a null pointer, so nothing is copied.
@@ -207,8 +203,7 @@ namespace SoftphoneGUI2
                 else if (wParam == (IntPtr)20)
                 {
                     // 言語切り替え
-                    COPYDATASTRUCT st2 = new COPYDATASTRUCT();
-                    st2 = (COPYDATASTRUCT)System.Runtime.InteropServices.Marshal.PtrToStructure(lParam, typeof(COPYDATASTRUCT));
+                    COPYDATASTRUCT st2 = (COPYDATASTRUCT)System.Runtime.InteropServices.Marshal.PtrToStructure(lParam, typeof(COPYDATASTRUCT));
                     if (st2.cbData > 0)
                     {
                         // The payload is UTF-16, so the char count is half the byte count, for
@@ -221,8 +216,7 @@ namespace SoftphoneGUI2
                 else if (wParam == (IntPtr)30)
                 {
                     //ウィンドウ状態制御
-                    COPYDATASTRUCT st1 = new COPYDATASTRUCT();
-                    st1 = (COPYDATASTRUCT)System.Runtime.InteropServices.Marshal.PtrToStructure(lParam, typeof(COPYDATASTRUCT));
+                    COPYDATASTRUCT st1 = (COPYDATASTRUCT)System.Runtime.InteropServices.Marshal.PtrToStructure(lParam, typeof(COPYDATASTRUCT));
                     // Negative window states are ignored; zero and above are passed on.
                     if ((int)st1.dwData >= 0)
                     {
@@ -232,8 +226,7 @@ namespace SoftphoneGUI2
                 else if (wParam == (IntPtr)TYPE_ERROR_EVENT)
                 {
                     //エラー発生時処理
-                    COPYDATASTRUCT st1 = new COPYDATASTRUCT();
-                    st1 = (COPYDATASTRUCT)System.Runtime.InteropServices.Marshal.PtrToStructure(lParam, typeof(COPYDATASTRUCT));
+                    COPYDATASTRUCT st1 = (COPYDATASTRUCT)System.Runtime.InteropServices.Marshal.PtrToStructure(lParam, typeof(COPYDATASTRUCT));
                     // The error branch has no size check because only dwData is read, never the
                     // data pointer.
                     ProcEventError((int)st1.dwData);
@@ -246,8 +239,7 @@ namespace SoftphoneGUI2
                     mKeyBlock = false;
 
                     //ウインドウ表示中にタスクバーからアイコンを押したときの挙動
-                    COPYDATASTRUCT st = new COPYDATASTRUCT();
-                    st = (COPYDATASTRUCT)System.Runtime.InteropServices.Marshal.PtrToStructure(lParam, typeof(COPYDATASTRUCT));
+                    COPYDATASTRUCT st = (COPYDATASTRUCT)System.Runtime.InteropServices.Marshal.PtrToStructure(lParam, typeof(COPYDATASTRUCT));
                     // Only a positive dwData switches logging on; zero or negative leaves the
                     // current log mode unchanged.
                     if ((int)st.dwData > 0)
@@ -298,8 +290,7 @@ namespace SoftphoneGUI2
             // size 3 writes bytes 0 to 11 in the machine's byte order.
             for (int cnt = 0; cnt < size; cnt++)
             {
-                byte[] tmp;
-                tmp = BitConverter.GetBytes(src[cnt]);
+                byte[] tmp = BitConverter.GetBytes(src[cnt]);
                 dst[cnt * 4] = tmp[0];
                 dst[(cnt * 4) + 1] = tmp[1];
                 dst[(cnt * 4) + 2] = tmp[2];
@@ -408,7 +399,6 @@ namespace SoftphoneGUI2
         /// <returns>コピー数</returns>
         public static int CopyMemorySpaceCut(ref byte[] dst, ref byte[] src, int len)
         {
-            int raws = 0;
             int srccnt;
             int dstcnt = 0;
 
@@ -422,11 +412,10 @@ namespace SoftphoneGUI2
                     //スペース以外なら
                     dst[dstcnt] = src[srccnt];
                     dstcnt++;
-                    raws++;
                 }
             }
 
-            return raws;
+            return dstcnt;
         }
 
         /// <summary>
