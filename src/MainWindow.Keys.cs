@@ -465,7 +465,7 @@ namespace SoftphoneGUI2
 
         /// <summary>
         /// Handles status-key events by number. Each branch must pass SetWaitTimer first, except
-        /// number 18.
+        /// PBX_EVENT_PAUSE.
         /// </summary>
         private void EventsCommon_StatClick(int no)
         {
@@ -521,7 +521,7 @@ namespace SoftphoneGUI2
                 }
                 else if (no == PBX_EVENT_PAUSE)
                 {
-	                // Number 18 is forwarded only if the handset is off-hook, the lamp is lit, an
+	                // Pause is forwarded only if the handset is off-hook, the lamp is lit, an
 	                // animation is running or dial input is in progress. Otherwise it is silently
 	                // dropped.
 	                if ((mHook == true) ||
